@@ -1,0 +1,7 @@
+namespace Klipper
+{
+    public class DisplayStatus
+    {
+        public double progress { get; set; }
+    }
+}

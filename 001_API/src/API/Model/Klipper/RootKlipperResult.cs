@@ -1,0 +1,7 @@
+namespace Klipper
+{
+    public class RootKlipperResult
+    {
+        public Result result { get; set; }
+    }
+}

@@ -1,0 +1,97 @@
+using LocalBackend.Connection;
+using Entity;
+using Microsoft.EntityFrameworkCore;
+using Model;
+using Model.Helper.Mqtt;
+using MQTTnet;
+using MQTTnet.Client;
+using Newtonsoft.Json;
+using Serilog;
+
+namespace LocalBackend.Scheduler;
+
+public class Scheduler : LocalBackend.Scheduler.IScheduler
+{
+    private readonly MQTT _mqtt;
+
+    public Scheduler(MQTT mqtt)
+    {
+        _mqtt = mqtt;
+        MQTT.MqttClient.ApplicationMessageReceivedAsync += MqttClient_ApplicationMessageReceivedAsync;
+    }
+
+    private async Task<Task> MqttClient_ApplicationMessageReceivedAsync(MqttApplicationMessageReceivedEventArgs e)
+    {
+        if (e.ApplicationMessage.Topic == "server/printer/event")
+        {
+            var str = e.ApplicationMessage.ConvertPayloadToString();
+            var printerEvent = JsonConvert.DeserializeObject<MQTTPrinterEvent>(str);
+
+            using (DataContext dataContext = new DataContext())
+            {
+                var printer = dataContext.Printers.FirstOrDefault(x => x.PrinterId == printerEvent.PrinterId);
+                if (printer == null) return Task.CompletedTask;
+                printer.PrinterState = printerEvent.PrinterState;
+                dataContext.SaveChanges();
+
+                if (printer.PrinterState == PrinterState.Printing && printer.CurrentPrintJobId != null)
+                {
+                    var printJob = dataContext.PrintJobs.Include(x =>
+                        x.JobFilePrintJobs.Where(x => x.JobFile.PrinterGroupId == printer.PrinterGroupId)).ThenInclude(x => x.JobFile).ThenInclude(x => x.FileGroup).Include(x => x.PrinterPrintJobs).Where(x => x.PrintJobId == printer.CurrentPrintJobId).FirstOrDefault();
+                    if (printJob == null || printJob.JobFilePrintJobs.Count == 0) return Task.CompletedTask;
+                    printJob.CountStarted++;
+                    await dataContext.SaveChangesAsync();
+
+                    var jobFile = printJob.JobFilePrintJobs.First().JobFile;
+                    _mqtt.StartPrintJob(printer, printer.PrinterGroupId + "_" + jobFile.JobFileId + ".gcode");
+                }
+
+                if (printer.PrinterState == PrinterState.Printing && printer.CurrentPrintJobId == null)
+                {
+                    await HandleNextJob(printer);
+                }
+
+                if (printer.PrinterState == PrinterState.Printed)
+                {
+                    await Finished(printer);
+                    await HandleNextJob(printer);
+                }
+            }
+        }
+
+        return Task.CompletedTask;
+    }
+
+    private async Task<bool> Finished(Printer printer)
+    {
+        using (DataContext dataContext = new DataContext())
+        {
+            var PrintJob = dataContext.PrintJobs.Where(x=> x.PrintJobId == printer.CurrentPrintJobId).FirstOrDefault();
+            if (PrintJob != null)
+            {
+                PrintJob.CountFinished++;
+                if (PrintJob.CountFinished >= PrintJob.CountTotal)
+                {
+                    PrintJob.IsFinished = IsFinished.Finished;
+                }
+
+                await dataContext.SaveChangesAsync();
+                return true;
+            }
+        }
+
+        return false;
+    }
+
+    private async Task<PrintJob> HandleNextJob(Printer printer)
+    {
+        using (DataContext dataContext = new DataContext())
+        {
+            return null;
+        }
+    }
+
+    public async void JobPlanning(PrinterGroup printerGroup)
+    {
+    }
+}
