@@ -5,7 +5,6 @@ using Model;
 using Model.Helper;
 using Model.Helper.Mqtt;
 using MQTTnet;
-using MQTTnet.Client;
 using MQTTnet.Protocol;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
@@ -427,7 +426,7 @@ namespace LocalBackend.Connection
             var x = MqttClient.PublishStringAsync($"scale/"+scaleDescription+"/datain/spool", jsonString);
         }
 
-        public static MqttFactory MqttFactory { get; set; } = new MqttFactory();
+        public static MqttClientFactory MqttFactory { get; set; } = new MqttClientFactory();
         public static IMqttClient MqttClient { get; set; } = MqttFactory.CreateMqttClient();
 
         public async void StartPrintJob(Printer printer, string file)

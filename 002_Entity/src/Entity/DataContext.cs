@@ -46,19 +46,19 @@ namespace Entity
             modelBuilder.Entity<FilamentSpool>().Property(x => x.Length).HasPrecision(3);
             modelBuilder.Entity<FilamentSpool>().Property(x => x.WeightNew).HasPrecision(3);
             modelBuilder.Entity<FilamentSpool>().Property(x => x.WeightOffset).HasPrecision(3);
-            modelBuilder.Entity<PrintJob>().HasQueryFilter(c => c.Delete == false);
-            modelBuilder.Entity<FileGroup>().HasQueryFilter(c => c.Delete == false);
-            modelBuilder.Entity<JobFile>().HasQueryFilter(c => c.Delete == false);
-            modelBuilder.Entity<LineManager>().HasQueryFilter(c => c.Delete == false);
-            modelBuilder.Entity<Printer>().HasQueryFilter(c => c.Delete == false);
-            modelBuilder.Entity<PrinterGroup>().HasQueryFilter(c => c.Delete == false);
-            modelBuilder.Entity<Cam>().HasQueryFilter(c => c.Delete == false);
-            modelBuilder.Entity<Power>().HasQueryFilter(c => c.Delete == false);
-            modelBuilder.Entity<FilamentScale>().HasQueryFilter(c => c.Delete == false);
-            modelBuilder.Entity<FilamentSpool>().HasQueryFilter(c => c.Delete == false);
-            modelBuilder.Entity<FilamentStore>().HasQueryFilter(c => c.Delete == false);
-            modelBuilder.Entity<FilamentType>().HasQueryFilter(c => c.Delete == false);
-            modelBuilder.Entity<FilamentStorePosition>().HasQueryFilter(c => c.Delete == false);
+            modelBuilder.Entity<PrintJob>().HasQueryFilter(c => c.Delete == IsDeleted.NO);
+            modelBuilder.Entity<FileGroup>().HasQueryFilter(c => c.Delete == IsDeleted.NO);
+            modelBuilder.Entity<JobFile>().HasQueryFilter(c => c.Delete == IsDeleted.NO);
+            modelBuilder.Entity<LineManager>().HasQueryFilter(c => c.Delete == IsDeleted.NO);
+            modelBuilder.Entity<Printer>().HasQueryFilter(c => c.Delete == IsDeleted.NO);
+            modelBuilder.Entity<PrinterGroup>().HasQueryFilter(c => c.Delete == IsDeleted.NO);
+            modelBuilder.Entity<Cam>().HasQueryFilter(c => c.Delete == IsDeleted.NO);
+            modelBuilder.Entity<Power>().HasQueryFilter(c => c.Delete == IsDeleted.NO);
+            modelBuilder.Entity<FilamentScale>().HasQueryFilter(c => c.Delete == IsDeleted.NO);
+            modelBuilder.Entity<FilamentSpool>().HasQueryFilter(c => c.Delete == IsDeleted.NO);
+            modelBuilder.Entity<FilamentStore>().HasQueryFilter(c => c.Delete == IsDeleted.NO);
+            modelBuilder.Entity<FilamentType>().HasQueryFilter(c => c.Delete == IsDeleted.NO);
+            modelBuilder.Entity<FilamentStorePosition>().HasQueryFilter(c => c.Delete == IsDeleted.NO);
         }
 
         public static long UnixTimeNow() { return (long)((DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0)).TotalSeconds); }

@@ -1,10 +1,9 @@
 using Entity;
 using LocalBackend.Connection;
 using Model.Helper;
-using MQTTnet.Client;
+using MQTTnet;
 using Newtonsoft.Json;
 using System.Collections.Concurrent;
-using static Model.Settings;
 
 namespace LocalBackend.Data
 {

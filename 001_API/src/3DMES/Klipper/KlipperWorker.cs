@@ -1,4 +1,3 @@
-using LocalBackend.WebSockets;
 using Microsoft.EntityFrameworkCore;
 using Model;
 using Model.Helper;

@@ -27,10 +27,10 @@ namespace LocalBackend.Data
             Task.Run(async () =>
             {
                 using DataContext context = new DataContext();
-                Setting? isenable = await context.Settings.Where(x => x.Type == Model.Settings.SettingsType.InfluxDeActivate).FirstOrDefaultAsync();          
+                Setting? isenable = await context.Settings.Where(x => x.Type == EnumSettings.Influx).FirstOrDefaultAsync();          
                 if (isenable != null && isenable.Value == "1")
                 {
-                    Setting? settingAPI = await context.Settings.Where(x => x.Type == Model.Settings.SettingsType.InfluxDeApiToken).FirstOrDefaultAsync();
+                    Setting? settingAPI = await context.Settings.Where(x => x.Type == EnumSettings.InfluxToken).FirstOrDefaultAsync();
                     SettingAPI = settingAPI;
 
                     if (SettingAPI != null)

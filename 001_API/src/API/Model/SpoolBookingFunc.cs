@@ -3,14 +3,13 @@ using LocalBackend;
 using Microsoft.EntityFrameworkCore;
 using Model;
 using Model.Helper;
-using Model.Response;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Design;
 using System.Linq;
 using System.Threading.Tasks;
 
-namespace Booking;
+namespace LocalBackend.Booking;
 
 public static class SpoolBookingFunc
 {

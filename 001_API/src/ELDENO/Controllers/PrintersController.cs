@@ -1,3 +1,4 @@
+using Entity;
 using LocalBackend.Connection;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;

@@ -1,4 +1,3 @@
-using _3DMES.Services;
 using Entity;
 using Microsoft.AspNetCore.Mvc;
 using Model;

@@ -1,7 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using Newtonsoft.Json;
 using RestSharp;
-using Share;
 using System;
 using System.Net;
 using System.Net.Http;

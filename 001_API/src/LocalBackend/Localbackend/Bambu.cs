@@ -36,7 +36,7 @@ public class BambuScheduler
             item.Kill();
         }
 
-        List<Printer> list = await dataContext.Printers.AsNoTracking().Where(x => x.PrinterType == (int)PrinterType.Bambu).ToListAsync();
+        List<Printer> list = await dataContext.Printers.AsNoTracking().Where(x => x.PrinterType == PrinterType.Bambu).ToListAsync();
         foreach (var item in list)
         {
             BambuWorker worker = new BambuWorker(item, "localhost");

@@ -4,7 +4,6 @@ using Microsoft.EntityFrameworkCore;
 using Model;
 using Model.Helper.Mqtt;
 using MQTTnet;
-using MQTTnet.Client;
 using Newtonsoft.Json;
 using Serilog;
 

@@ -133,7 +133,7 @@ namespace LocalBackend.Event
                     {
                         printerPrintJob.PowerEnd = (decimal)DataCenter.Power[(int)printer.PowerId].State.StatusSNS.ENERGY.Total;
 
-                        string? cost = l.Settings.Where(x => x.Type == Settings.SettingsType.ElectricityRateInCentPerKWh).FirstOrDefault().Value;
+                        string? cost = l.Settings.Where(x => x.Type == EnumSettings.CostHour).FirstOrDefault().Value;
 
                         decimal parsedResult = new(35, 0, 0, false, 2);
                         if (!decimal.TryParse(cost, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out parsedResult))

@@ -1,6 +1,4 @@
-using _3DMES.Services;
 using Entity;
-using LocalBackend.Services;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;

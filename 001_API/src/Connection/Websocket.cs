@@ -1,0 +1,6 @@
+namespace LocalBackend.Connection
+{
+    public class Websocket
+    {
+    }
+}

@@ -1,0 +1,5 @@
+namespace LocalBackend.Scheduler;
+
+public interface IScheduler
+{
+}

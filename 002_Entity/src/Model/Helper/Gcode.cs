@@ -1,0 +1,6 @@
+namespace Model.Helper;
+
+public class Gcode
+{
+    public string Code { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Model.Helper.Mqtt;
+
+public class MqttPrinterSettings
+{
+    public int PrinterId { get; set; }
+}

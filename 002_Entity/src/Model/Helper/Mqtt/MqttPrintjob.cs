@@ -1,0 +1,7 @@
+namespace Model.Helper.Mqtt;
+
+public class MqttPrintjob
+{
+    public string Print { get; set; }
+    public string Gcode { get; set; }
+}
