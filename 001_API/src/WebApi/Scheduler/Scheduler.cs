@@ -86,7 +86,13 @@ public class Scheduler : LocalBackend.Scheduler.IScheduler
     {
         using (DataContext dataContext = new DataContext())
         {
-            return null;
+            var nextJob = await dataContext.PrinterPrintJobs
+                .Where(x => x.PrinterId == printer.PrinterId && x.PrintJob != null && x.PrintJob.IsFinished != IsFinished.Finished)
+                .Select(x => x.PrintJob).OrderBy(x => x.Prio).FirstOrDefaultAsync();
+            var dbPrinter = await dataContext.Printers.FirstAsync(x => x.PrinterId == printer.PrinterId);
+            dbPrinter.CurrentPrintJobId = nextJob?.PrintJobId;
+            await dataContext.SaveChangesAsync();
+            return nextJob;
         }
     }
 
