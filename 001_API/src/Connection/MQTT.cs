@@ -227,6 +227,7 @@ namespace LocalBackend.Connection
                     {
                         var status = e.ApplicationMessage.ConvertPayloadToString();
                         var printerJobState = JsonConvert.DeserializeObject<PrinterJobState>(status);
+                        if (_influxWriteService.IsEnable) await _influxWriteService.SendPrinterStatusAsync(printerJobState);
                         
                         PrinterJobState printerJobStateLast;
                         DataCenter.PrinterJobStates.TryGetValue(printerJobState.PrinterId, out printerJobStateLast);

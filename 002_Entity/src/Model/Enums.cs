@@ -19,10 +19,10 @@ public enum PrinterType
 
 public enum PrinterState
 {
-    Offline = 0,
-    Error = 10,
-    printEnd = 30,
+    printEnd = 0,
     Printed = printEnd,
+    Offline = 10,
+    Error = 20,
     free = 40,
     Idle = free,
     printing = 50,

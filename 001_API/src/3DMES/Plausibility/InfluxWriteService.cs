@@ -47,6 +47,7 @@ namespace LocalBackend.Data
             {
                 Client = new InfluxDBClient("http://localhost:8086", SettingAPI.Value);
                 WriteApi = Client.GetWriteApiAsync();
+                IsEnable = true;
             }
             catch (Exception)
             {

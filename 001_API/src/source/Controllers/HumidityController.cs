@@ -81,6 +81,8 @@ namespace LocalBackend.Controllers
 
             }
 
+            if (_influxWriteService.IsEnable) await _influxWriteService.SendHumidityAsync(humidityData);
+
 
             return Ok();
         }
