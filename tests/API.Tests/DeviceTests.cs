@@ -157,6 +157,7 @@ public sealed class PreparedCopy : IDisposable
     public Process Process { get; }
     public HttpClient Http { get; }
     public int PowerId { get; }
+    public int PrinterId { get; }
     private readonly string _dir;
 
     public PreparedCopy()
@@ -165,9 +166,18 @@ public sealed class PreparedCopy : IDisposable
         Directory.CreateDirectory(Path.Combine(_dir, "data"));
         using (var db = AppFixture.Db())
         {
+            // the printer is known to this suite's program too, which gets the same printer topics
+            var printer = new Printer { Printername = "powered" };
+            db.Add(printer);
+            db.SaveChanges();
+            PrinterId = printer.PrinterId;
+        }
+        using (var db = AppFixture.Db())
+        {
             db.Database.SetConnectionString($"Data Source={_dir}/data/data.db");
             db.Database.Migrate();
             var power = new Power { Name = "plug", IP = Stand.Ip(7) };
+            db.Add(new Printer { PrinterId = PrinterId, Printername = "powered", Power = power });
             db.AddRange(power, new Setting { Type = EnumSettings.Influx, Value = "1" }, new Setting { Type = EnumSettings.InfluxToken, Value = "token" });
             db.SaveChanges();
             PowerId = power.PowerId;
@@ -197,6 +207,22 @@ public class PreparedCopyTests : IClassFixture<PreparedCopy>
         var first = mqtt.WaitFor($"power/{_copy.PowerId}/status", null, 10);
         var later = mqtt.WaitFor($"power/{_copy.PowerId}/status", j => (double)j["StatusSNS"]["ENERGY"]["Total"] > (double)first["StatusSNS"]["ENERGY"]["Total"], 15);
         Assert.Equal(TasmotaPlug.Watts, (double)later["StatusSNS"]["ENERGY"]["Power"]);
+    }
+
+    [Fact]
+    public async Task PrintJobLog_PowerFiguresAndCostFromThePlug()
+    {
+        int id = _copy.PrinterId;
+        using var mqtt = await TestMqtt.Connect($"printJobLog/{id}");
+        await mqtt.Publish($"printer/{id}/status", new { printerId = id, status = PrinterState.Idle });
+        await Task.Delay(6000);
+        await mqtt.Publish($"printer/{id}/status", new { printerId = id, status = PrinterState.Printing });
+        var opened = mqtt.WaitFor($"printJobLog/{id}", j => j["powerStart"].Type != JTokenType.Null);
+        await Task.Delay(6000);
+        await mqtt.Publish($"printer/{id}/status", new { printerId = id, status = PrinterState.Printed });
+        var closed = mqtt.WaitFor($"printJobLog/{id}", j => (int)j["isFinished"] == 1 && j["costPower"].Type != JTokenType.Null);
+        Assert.True((decimal)closed["powerEnd"] > (decimal)opened["powerStart"]);
+        Assert.Equal(((double)closed["powerEnd"] - (double)closed["powerStart"]) * 0.35, (double)closed["costPower"], 9);
     }
 
     [Fact]
