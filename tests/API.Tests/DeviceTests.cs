@@ -13,8 +13,8 @@ namespace API.Tests;
 public static class Stand
 {
     public static readonly int[] Ports = Enumerable.Range(0, 8).Select(_ => AppFixture.FreePort()).ToArray();
-    private static readonly object Started = DeviceStubs.Start(Ports.Append(8086).ToArray());
-    public static string Ip(int index) => Started == null ? null : "127.0.0.1:" + Ports[index];
+    static Stand() => DeviceStubs.Start(Ports.Append(8086).ToArray());
+    public static string Ip(int index) => "127.0.0.1:" + Ports[index];
     public static KlipperPrinter Printer(int index) => DeviceStubs.Printers.GetOrAdd(Ports[index], _ => new KlipperPrinter());
     public static TasmotaPlug Plug(int index) => DeviceStubs.Plugs.GetOrAdd(Ports[index], _ => new TasmotaPlug());
 }
@@ -26,24 +26,16 @@ public class DeviceTests
     private readonly AppFixture _app;
     public DeviceTests(AppFixture app) => _app = app;
 
-    private static async Task<T> Add<T>(T entity) where T : class
-    {
-        using var db = AppFixture.Db();
-        db.Add(entity);
-        await db.SaveChangesAsync();
-        return entity;
-    }
-
     private static double Weight(int spoolId) => AppFixture.Db().FilamentSpools.Single(x => x.FilamentSpoolId == spoolId).Weight.Value;
 
     [Fact]
     public async Task Klipper_PolledFreedUploadsAndStartsTheJobAndBooksFilament()
     {
         using var mqtt = await TestMqtt.Connect("printer/+/status");
-        var group = await Add(new PrinterGroup { Name = "klipper" });
-        var spool = await Add(new FilamentSpool { Nfc = "klipper", Weight = 1000, LengthTotal = 330 });
-        var jobFile = await Add(new JobFile { PrinterGroupId = group.PrinterGroupId });
-        var job = await Add(new PrintJob { CountTotal = 1, JobFilePrintJobs = { new JobFilePrintJob { JobFileId = jobFile.JobFileId } } });
+        var group = await AppFixture.Add(new PrinterGroup { Name = "klipper" });
+        var spool = await AppFixture.Add(new FilamentSpool { Nfc = "klipper", Weight = 1000, LengthTotal = 330 });
+        var jobFile = await AppFixture.Add(new JobFile { PrinterGroupId = group.PrinterGroupId });
+        var job = await AppFixture.Add(new PrintJob { CountTotal = 1, JobFilePrintJobs = { new JobFilePrintJob { JobFileId = jobFile.JobFileId } } });
         var gcodeName = $"{group.PrinterGroupId}_{jobFile.JobFileId}.gcode";
         File.WriteAllText(Path.Combine(AppFixture.BaseDir, "data", "files", gcodeName), string.Join("\n", Enumerable.Repeat("G1 X1 E1", 8)));
 
@@ -89,7 +81,7 @@ public class DeviceTests
     public async Task Klipper_StatesOfflineAndSpoolWithoutLengthNotBooked()
     {
         using var mqtt = await TestMqtt.Connect("printer/+/status");
-        var spool = await Add(new FilamentSpool { Nfc = "nolength", Weight = 500 });
+        var spool = await AppFixture.Add(new FilamentSpool { Nfc = "nolength", Weight = 500 });
         var unreachable = await _app.Post("/api/printers", new { printername = "gone", ip = "127.0.0.1:" + AppFixture.FreePort(), printerType = PrinterType.Klipper });
         mqtt.WaitFor($"printer/{unreachable["printerId"]}/status", j => (int)j["status"] == (int)PrinterState.Offline);
 
@@ -108,7 +100,7 @@ public class DeviceTests
     [Fact]
     public async Task PowerAutoOff_PlugSwitchedOffOnceTheNozzleHasCooled()
     {
-        var power = await Add(new Power { Name = "auto", IP = Stand.Ip(5) });
+        var power = await AppFixture.Add(new Power { Name = "auto", IP = Stand.Ip(5) });
         Assert.True(Stand.Plug(5).On);
         var printer = await _app.Post("/api/printers", new { printername = "auto", ip = Stand.Ip(6), printerType = PrinterType.Klipper, powerId = power.PowerId, powerAutoOff = 1, powerAutoOffTemp = 100 });
         AppFixture.WaitFor(() => Stand.Printer(6).Queries > 1);

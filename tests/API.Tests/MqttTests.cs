@@ -14,23 +14,15 @@ public class MqttTests
     private readonly AppFixture _app;
     public MqttTests(AppFixture app) => _app = app;
 
-    private static async Task<T> Add<T>(T entity) where T : class
-    {
-        using var db = AppFixture.Db();
-        db.Add(entity);
-        await db.SaveChangesAsync();
-        return entity;
-    }
-
     private static object Status(int printerId, PrinterState state, int nozzle = 200) => new { printerId, status = state, nozzle };
 
     [Fact]
     public async Task PrinterStatus_PrintStartOpensAndPrintEndClosesTheLog()
     {
         using var mqtt = await TestMqtt.Connect("printJobLog/#");
-        var spool = await Add(new FilamentSpool { Nfc = "log", WeightNew = 1000, FilamentType = new FilamentType { Cost = 20m } });
-        var scale = await Add(new FilamentScale { Description = "logscale", FilamentSpoolId = spool.FilamentSpoolId });
-        var printer = await Add(new Printer { Printername = "logger", FilamentScaleId = scale.FilamentScaleId });
+        var spool = await AppFixture.Add(new FilamentSpool { Nfc = "log", WeightNew = 1000, FilamentType = new FilamentType { Cost = 20m } });
+        var scale = await AppFixture.Add(new FilamentScale { Description = "logscale", FilamentSpoolId = spool.FilamentSpoolId });
+        var printer = await AppFixture.Add(new Printer { Printername = "logger", FilamentScaleId = scale.FilamentScaleId });
         int id = printer.PrinterId;
         await mqtt.Publish("scale/logscale/measure", new { value = 900 });
         await mqtt.Publish($"printer/{id}/status", Status(id, PrinterState.Idle));
@@ -60,8 +52,8 @@ public class MqttTests
     {
         using var mqtt = await TestMqtt.Connect("scale/+/datain/spool");
         var type = new FilamentType { Manufacturer = "Known", Color = "green" };
-        var spool = await Add(new FilamentSpool { Nfc = "known-nfc", Identifier = "42", Weight = 700, WeightOffset = 3, FilamentType = type });
-        var scale = await Add(new FilamentScale { Description = "eventscale" });
+        var spool = await AppFixture.Add(new FilamentSpool { Nfc = "known-nfc", Identifier = "42", Weight = 700, WeightOffset = 3, FilamentType = type });
+        var scale = await AppFixture.Add(new FilamentScale { Description = "eventscale" });
         await mqtt.Publish("scale/eventscale/measure", new { value = 700 });
         await Task.Delay(300);
 
@@ -114,7 +106,7 @@ public class MqttTests
     public async Task SettingsRequest_PublishesThePrinterRecord()
     {
         using var mqtt = await TestMqtt.Connect("printer/+/datain/settings");
-        var printer = await Add(new Printer { Printername = "settings", Ip = "127.0.0.1:9" });
+        var printer = await AppFixture.Add(new Printer { Printername = "settings", Ip = "127.0.0.1:9" });
         await mqtt.Publish("server/datain/", new { printerId = printer.PrinterId });
         Assert.Equal("settings", (string)mqtt.WaitFor($"printer/{printer.PrinterId}/datain/settings")["Printername"]);
     }
@@ -122,8 +114,8 @@ public class MqttTests
     [Fact]
     public async Task Broker_SubscriptionToScaleDatainGetsTheSpool()
     {
-        var spool = await Add(new FilamentSpool { Nfc = "sub", Identifier = "77", WeightNew = 750 });
-        await Add(new FilamentScale { Description = "subscale", FilamentSpoolId = spool.FilamentSpoolId });
+        var spool = await AppFixture.Add(new FilamentSpool { Nfc = "sub", Identifier = "77", WeightNew = 750 });
+        await AppFixture.Add(new FilamentScale { Description = "subscale", FilamentSpoolId = spool.FilamentSpoolId });
         using var mqtt = await TestMqtt.Connect("scale/subscale/datain/#");
         var sent = mqtt.WaitFor("scale/subscale/datain/spool");
         Assert.Equal(77, (int)sent["Identifier"]);
@@ -134,14 +126,14 @@ public class MqttTests
     public async Task PrintQueue_StartsSendsGcodeFinishesAndMovesOn()
     {
         using var mqtt = await TestMqtt.Connect("printer/+/datain/print");
-        var group = await Add(new PrinterGroup { Name = "queue" });
-        var printer = await Add(new Printer { Printername = "queued", PrinterGroupId = group.PrinterGroupId });
-        var jobFile = await Add(new JobFile { PrinterGroupId = group.PrinterGroupId });
+        var group = await AppFixture.Add(new PrinterGroup { Name = "queue" });
+        var printer = await AppFixture.Add(new Printer { Printername = "queued", PrinterGroupId = group.PrinterGroupId });
+        var jobFile = await AppFixture.Add(new JobFile { PrinterGroupId = group.PrinterGroupId });
         var gcodeName = $"{group.PrinterGroupId}_{jobFile.JobFileId}.gcode";
         File.WriteAllText(Path.Combine(AppFixture.BaseDir, "data", "files", gcodeName), "G28 ; queue");
         PrintJob Job(int prio) => new PrintJob { Prio = prio, CountTotal = 1, JobFilePrintJobs = { new JobFilePrintJob { JobFileId = jobFile.JobFileId } }, PrinterPrintJobs = { new PrinterPrintJob { PrinterId = printer.PrinterId } } };
-        var second = await Add(Job(2));
-        var first = await Add(Job(1));
+        var second = await AppFixture.Add(Job(2));
+        var first = await AppFixture.Add(Job(1));
         int id = printer.PrinterId;
         Printer Stored() => AppFixture.Db().Printers.Single(x => x.PrinterId == id);
 
