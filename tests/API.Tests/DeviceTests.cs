@@ -12,7 +12,7 @@ namespace API.Tests;
 /// <summary>The device stand-ins of stubs/Devices, started once beside the program (InfluxDB where the program looks for it).</summary>
 public static class Stand
 {
-    public static readonly int[] Ports = Enumerable.Range(0, 8).Select(_ => AppFixture.FreePort()).ToArray();
+    public static readonly int[] Ports = Enumerable.Range(0, 9).Select(_ => AppFixture.FreePort()).ToArray();
     static Stand() => DeviceStubs.Start(Ports.Append(8086).ToArray());
     public static string Ip(int index) => "127.0.0.1:" + Ports[index];
     public static KlipperPrinter Printer(int index) => DeviceStubs.Printers.GetOrAdd(Ports[index], _ => new KlipperPrinter());
@@ -75,6 +75,7 @@ public class DeviceTests
         Stand.Printer(3).Duration = 600;
         await _app.Post("/api/klipper", new { ip = Stand.Ip(3) });
         Assert.Equal("cancelled", Stand.Printer(3).State);
+        Assert.Equal(System.Net.HttpStatusCode.InternalServerError, (await _app.Send(HttpMethod.Post, "/api/klipper", new { ip = "127.0.0.1:" + AppFixture.FreePort() })).Status);
     }
 
     [Fact]
@@ -110,6 +111,28 @@ public class DeviceTests
     }
 
     [Fact]
+    public async Task PowerAutoOff_RetriedAfterAFailedSwitch()
+    {
+        using var mqtt = await TestMqtt.Connect();
+        var power = await AppFixture.Add(new Power { Name = "retry", IP = "127.0.0.1:" + AppFixture.FreePort() });
+        var printer = await AppFixture.Add(new Printer { Printername = "retry", PowerId = power.PowerId, PowerAutoOff = 1, PowerAutoOffTemp = 100 });
+        int id = printer.PrinterId;
+        foreach (var (state, nozzle) in new[] { (PrinterState.Idle, 200), (PrinterState.Working, 200), (PrinterState.Printed, 200), (PrinterState.Printed, 50), (PrinterState.Printed, 50) })
+        {
+            await mqtt.Publish($"printer/{id}/status", new { printerId = id, status = state, nozzle });
+            await Task.Delay(300);
+        }
+        using (var db = AppFixture.Db())
+        {
+            db.Powers.Single(x => x.PowerId == power.PowerId).IP = Stand.Ip(8);
+            await db.SaveChangesAsync();
+        }
+        Assert.True(Stand.Plug(8).On);
+        await mqtt.Publish($"printer/{id}/status", new { printerId = id, status = PrinterState.Printed, nozzle = 50 });
+        AppFixture.WaitFor(() => !Stand.Plug(8).On);
+    }
+
+    [Fact]
     public async Task Bambu_OneBridgePerPrinterRestartedOnExitAndOnChange()
     {
         var log = Path.Combine(AppFixture.BaseDir, "wbstart.log");
@@ -124,10 +147,17 @@ public class DeviceTests
         AppFixture.WaitFor(() => Bridges(serial).Length == 2, 30);
 
         var restarted = int.Parse(Bridges(serial)[1].Split(' ')[0]);
+        // a python3 process that is no bridge script is left running
+        var python = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "python3");
+        Directory.CreateDirectory(Path.GetDirectoryName(python));
+        File.CreateSymbolicLink(python, "/bin/sleep");
+        using var other = Process.Start(python, "60");
         printer["bambuSN"] = changed;
         await _app.Send(HttpMethod.Put, "/api/printers/" + printer["printerId"], printer);
         AppFixture.WaitFor(() => Bridges(changed).Length == 1);
         AppFixture.WaitFor(() => { try { return Process.GetProcessById(restarted).HasExited; } catch (ArgumentException) { return true; } });
+        Assert.False(other.HasExited);
+        other.Kill();
     }
 
     [Fact]

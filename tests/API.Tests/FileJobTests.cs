@@ -31,6 +31,8 @@ public class FileJobTests
         Assert.Equal((int)second["fileGroupId"], Focused());
         await _app.Post("/api/filegroup/focus", new { fileGroupId = first["fileGroupId"] });
         Assert.Equal((int)first["fileGroupId"], Focused());
+        Assert.Equal(HttpStatusCode.NotFound, (await _app.Send(HttpMethod.Post, "/api/filegroup/focus", new { fileGroupId = 999999 })).Status);
+        Assert.Equal((int)first["fileGroupId"], Focused());
         first["description"] = "d";
         await _app.Send(HttpMethod.Put, "/api/filegroups/" + first["fileGroupId"], first);
         Assert.Equal("d", (string)(await _app.Get("/api/filegroups/" + first["fileGroupId"]))["description"]);
@@ -91,6 +93,7 @@ public class FileJobTests
         await _app.Post("/api/printjob/setstatus", new { printJobId = job.PrintJobId, isFinished = 1 });
         Assert.DoesNotContain(await _app.Get("/api/printjobs?finished=0"), j => (int)j["printJobId"] == job.PrintJobId);
         Assert.Contains(await _app.Get("/api/printjobs?finished=1"), j => (int)j["printJobId"] == job.PrintJobId);
+        Assert.Contains(await _app.Get("/api/printjobs"), j => (int)j["printJobId"] == job.PrintJobId);
 
         var created = await _app.Post("/api/printjob", new { name = "new job", countTotal = 2 });
         created["prio"] = 4;
@@ -136,7 +139,8 @@ public class FileJobTests
     [Fact]
     public async Task LineManagers_TenMadeThenCrud()
     {
-        Assert.True((await _app.Get("/api/linemanagers")).Count() >= 10);
+        for (int i = 0; i < 3; i++) await _app.Post("/api/linemanager", new { groupName = "early" });
+        Assert.Equal(10, (await _app.Get("/api/linemanagers")).Count());
         var lm = await _app.Post("/api/linemanager", new { groupName = "Line A" });
         int id = (int)lm["lineManagerId"];
         lm["groupName"] = "Line B";
@@ -151,15 +155,15 @@ public class FileJobTests
     {
         using (var db = AppFixture.Db())
         {
-            db.Add(new FilamentSpool { Nfc = "dry", Identifier = "box-9" });
+            db.Add(new FilamentSpool { Nfc = "dry", Identifier = "909" });
             await db.SaveChangesAsync();
         }
-        Assert.Equal(HttpStatusCode.OK, (await _app.Send(HttpMethod.Post, "/api/humidity", new { identifier = "box-9", humidity = 41.5, temperature = 22.0, power = 3.0 })).Status);
-        Assert.Equal(41.5, AppFixture.Db().FilamentSpools.Single(x => x.Identifier == "box-9").Humidity);
-        Assert.Equal(HttpStatusCode.OK, (await _app.Send(HttpMethod.Get, "/api/humidity/1")).Status);
-        Assert.Equal(22.0, (double)(await _app.Get("/api/filamenthumiditys?id=box-9")).Single()["temperature"]);
-        await _app.Send(HttpMethod.Delete, "/api/filamenthumiditys/box-9");
-        Assert.Empty(await _app.Get("/api/filamenthumiditys?id=box-9"));
+        Assert.Equal(HttpStatusCode.OK, (await _app.Send(HttpMethod.Post, "/api/humidity", new { identifier = "909", humidity = 41.5, temperature = 22.0, power = 3.0 })).Status);
+        Assert.Equal(41.5, AppFixture.Db().FilamentSpools.Single(x => x.Identifier == "909").Humidity);
+        Assert.Equal(41.5, (double)(await _app.Get("/api/humidity/909")).Single()["humidity"]);
+        Assert.Equal(22.0, (double)(await _app.Get("/api/filamenthumiditys?id=909")).Single()["temperature"]);
+        await _app.Send(HttpMethod.Delete, "/api/filamenthumiditys/909");
+        Assert.Empty(await _app.Get("/api/filamenthumiditys?id=909"));
     }
 
     [Fact]

@@ -31,6 +31,13 @@ public class MqttTests
         var opened = mqtt.WaitFor($"printJobLog/{id}");
         Assert.Equal(900, (double)opened["filamentStart"]);
         Assert.Equal(spool.FilamentSpoolId, (int)opened["filamentSpoolId"]);
+        // the program's own settings message on printer/{id}/datain is no printer status
+        await mqtt.Publish("server/datain/", new { printerId = id });
+        await Task.Delay(500);
+        Assert.Equal(0, AppFixture.Db().PrintJobLogs.Single(x => x.PrinterId == id).IsFinished);
+        // a print start of a printer that is not in the database opens no log
+        await mqtt.Publish("printer/987650/status", Status(987650, PrinterState.Idle));
+        await mqtt.Publish("printer/987650/status", Status(987650, PrinterState.Working));
 
         await Task.Delay(3500);
         await mqtt.Publish("scale/logscale/measure", new { value = 850 });
@@ -45,6 +52,7 @@ public class MqttTests
         await mqtt.Publish($"printer/{id}/status", Status(id, PrinterState.Printing));
         AppFixture.WaitFor(() => AppFixture.Db().PrintJobLogs.Single(x => x.PrinterId == id).IsFinished == 0);
         Assert.Null(AppFixture.Db().PrintJobLogs.Single(x => x.PrinterId == id).TimeEnd);
+        Assert.False(AppFixture.Db().PrintJobLogs.Any(x => x.PrinterId == 987650));
     }
 
     [Fact]
@@ -81,6 +89,9 @@ public class MqttTests
     [Fact]
     public async Task ScaleMeasure_BufferedAndConsumptionPublished()
     {
+        // after a reconnect of the program's client each message is still handled once
+        await LocalBackend.Connection.MQTT.MqttClient.DisconnectAsync(new MQTTnet.MqttClientDisconnectOptions());
+        AppFixture.WaitFor(() => LocalBackend.Connection.MQTT.MqttClient.IsConnected);
         using var mqtt = await TestMqtt.Connect("scale/measurescale/consume");
         await mqtt.Publish("scale/measurescale/measure", new { value = 500 });
         await mqtt.Publish("scale/measurescale/measure", new { value = 499 });

@@ -1,6 +1,8 @@
 using System.Net;
 using LocalBackend.Middleware;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Migrations;
 using Model;
 using Xunit;
 
@@ -36,5 +38,18 @@ public class StartTests
         {
             ControlMiddleware.Token = "test";
         }
+    }
+
+    [Fact]
+    public void Migrations_RollBackToTheLastButOneAndApplyAgain()
+    {
+        using var db = AppFixture.Db();
+        db.Database.SetConnectionString($"Data Source={Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))}.db");
+        db.Database.Migrate();
+        db.Add(new Printer { Printername = "kept" });
+        db.SaveChanges();
+        db.GetService<IMigrator>().Migrate("20231219201503_model16");
+        db.Database.Migrate();
+        Assert.Equal("kept", db.Printers.AsNoTracking().Single().Printername);
     }
 }

@@ -20,6 +20,7 @@ namespace LocalBackend.Connection
         private readonly JsonSerializerSettings _serializerSettings; 
         private readonly IConfiguration _configuration;
         private readonly InfluxWriteService _influxWriteService;
+        private bool _handlerAttached;
 
         public PrintJobEventHandler PrintJobEventHandler { get; set; } = new PrintJobEventHandler();
 
@@ -47,7 +48,7 @@ namespace LocalBackend.Connection
                     }
                     catch (Exception e)
                     {
-                        
+                        Console.WriteLine("The MQTT client could not connect: " + e.Message);
                     }
                     Thread.Sleep(3000);
                 }
@@ -57,6 +58,7 @@ namespace LocalBackend.Connection
         public async Task ConnectClient(string server)
         {
             var options = new MqttClientOptionsBuilder().WithTcpServer(server).Build();
+            if (!_handlerAttached)
             MqttClient.ApplicationMessageReceivedAsync += async e =>
             {
                 try
@@ -67,7 +69,7 @@ namespace LocalBackend.Connection
                             var payloadString = e.ApplicationMessage.ConvertPayloadToString();
                             var scaleEvent = JsonConvert.DeserializeObject<MqttScaleEvent>(payloadString);
 
-                            DataContext context = new DataContext();
+                            using DataContext context = new DataContext();
 
                             switch (scaleEvent.ScaleEvent)
                             {
@@ -77,6 +79,7 @@ namespace LocalBackend.Connection
 
                                     if (filamentScale != null)
                                     {
+                                        MQTT.ScalePuffer.TryAdd(filamentScale.Description, new Queue<ScaleDataPuffer>());
                                         if (filamentSpool != null)
                                         {
                                             var filamentBooking = new FilamentBooking()
@@ -102,7 +105,7 @@ namespace LocalBackend.Connection
                                             
                                             try
                                             {
-                                                this.SendSpoolToScale(filamentScale.Description,
+                                                await this.SendSpoolToScale(filamentScale.Description,
                                                     int.Parse(filamentSpool.Identifier),
                                                     filamentSpool.WeightOffset ?? -1,
                                                     filamentSpool.FilamentType?.Color ?? "",
@@ -151,7 +154,7 @@ namespace LocalBackend.Connection
                                                 await MQTT.MqttClient.PublishStringAsync($"event/spool/update",
                                                     "{}");
                                                 
-                                                this.SendSpoolToScale(filamentScale.Description,
+                                                await this.SendSpoolToScale(filamentScale.Description,
                                                     int.Parse(filamentSpool.Identifier),
                                                     filamentSpool.WeightOffset ?? -1,
                                                     filamentSpool.FilamentType?.Color ?? "",
@@ -177,7 +180,7 @@ namespace LocalBackend.Connection
                                         return;
                                     }
                                     
-                                    var value = MQTT.ScalePuffer[scaleEx.Description].FirstOrDefault()?.Value;
+                                    var value = MQTT.ScalePuffer.GetValueOrDefault(scaleEx.Description)?.FirstOrDefault()?.Value;
 
                                     var flb = new FilamentBooking
                                     {
@@ -187,7 +190,7 @@ namespace LocalBackend.Connection
                                         Printer = new Printer(),
                                     };
                                     
-                                    if (value != null)
+                                    if (value != null && scaleEx.FilamentSpool != null)
                                     {
                                         
                                         FilamentSpool filamentSpoolEx =
@@ -207,7 +210,7 @@ namespace LocalBackend.Connection
                                     await Connection.MQTT.MqttClient.PublishStringAsync($"event/spool/update",
                                         "{}");
                                     
-                                    this.SendSpoolToScale(scaleEx.Description,
+                                    await this.SendSpoolToScale(scaleEx.Description,
                                         -1,
                                         0,
                                         "",
@@ -223,7 +226,7 @@ namespace LocalBackend.Connection
                         }
 
 
-                    if (e.ApplicationMessage.Topic.StartsWith("printer"))
+                    if (e.ApplicationMessage.Topic.StartsWith("printer") && !e.ApplicationMessage.Topic.Contains("/datain"))
                     {
                         var status = e.ApplicationMessage.ConvertPayloadToString();
                         var printerJobState = JsonConvert.DeserializeObject<PrinterJobState>(status);
@@ -292,17 +295,18 @@ namespace LocalBackend.Connection
 
                                 if (printer != null && printer.PowerAutoOff == 1 && printer.Power != null)
                                 {
+                                    var switchedOff = false;
                                     try
                                     {
                                         var tascotax = new TasmotaCommands(printer.Power);
-                                        await tascotax.SwitchOff();
+                                        switchedOff = await tascotax.SwitchOff();
                                     }
                                     catch (Exception exception)
                                     {
                                         // ignore
                                     }
                                 
-                                    PowerOffTricker.Remove(printer.PrinterId);
+                                    if (switchedOff) PowerOffTricker.Remove(printer.PrinterId);
                                 }
                             }
                         }
@@ -318,7 +322,7 @@ namespace LocalBackend.Connection
                         var payloadString = e.ApplicationMessage.ConvertPayloadToString();
                         var settings = JsonConvert.DeserializeObject<MqttPrinterSettings>(payloadString);
 
-                        DataContext context = new DataContext();
+                        using DataContext context = new DataContext();
                         var printer = context.Printers.Include(x => x.Cam).Where(x => x.PrinterId == settings.PrinterId)
                             .FirstOrDefault();
 
@@ -398,6 +402,7 @@ namespace LocalBackend.Connection
                     Console.WriteLine(exception.Message);
                 }
             };
+            _handlerAttached = true;
 
             MqttClientConnectResult connectResult = await MqttClient.ConnectAsync(options, CancellationToken.None);
             await MqttClient.SubscribeAsync("server/#", MqttQualityOfServiceLevel.AtLeastOnce);
@@ -411,7 +416,7 @@ namespace LocalBackend.Connection
             Console.WriteLine("The MQTT client is connected.");
         }
 
-        public void SendSpoolToScale(string scaleDescription, int Identifier, int offset, string color, string manufacturer, string description, int weightNew)
+        public async Task SendSpoolToScale(string scaleDescription, int Identifier, int offset, string color, string manufacturer, string description, int weightNew)
         {
             var s = new {
                 offset = offset,
@@ -424,13 +429,13 @@ namespace LocalBackend.Connection
             
             string jsonString = JsonConvert.SerializeObject(s);
             
-            var x = MqttClient.PublishStringAsync($"scale/"+scaleDescription+"/datain/spool", jsonString);
+            await MqttClient.PublishStringAsync($"scale/"+scaleDescription+"/datain/spool", jsonString);
         }
 
         public static MqttClientFactory MqttFactory { get; set; } = new MqttClientFactory();
         public static IMqttClient MqttClient { get; set; } = MqttFactory.CreateMqttClient();
 
-        public async void StartPrintJob(Printer printer, string file)
+        public async Task StartPrintJob(Printer printer, string file)
         {
             string gcode = "";
 
@@ -505,14 +510,14 @@ namespace LocalBackend.Connection
        
         
         
-        public async void SendFilamentUpdate(FilamentSpool filamentSpool)
+        public async Task SendFilamentUpdate(FilamentSpool filamentSpool)
         {
             string jsonString = JsonConvert.SerializeObject(filamentSpool, _serializerSettings);
 
             await MqttClient.PublishStringAsync($"spool/{filamentSpool.FilamentSpoolId}/status", jsonString);
         }
         
-        public async void SendPrintJobLog(PrintJobLog printJobLog)
+        public async Task SendPrintJobLog(PrintJobLog printJobLog)
         {
             string jsonString = JsonConvert.SerializeObject(printJobLog, _serializerSettings);
 

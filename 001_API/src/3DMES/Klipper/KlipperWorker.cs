@@ -35,7 +35,7 @@ namespace LocalBackend
 
         private async void Work()
         {
-            var context = new Entity.DataContext();
+            using var context = new Entity.DataContext();
             Printer = context.Printers.Where(x => x.PrinterId == Printer!.PrinterId).FirstOrDefault();
 
             Filament = 0;
@@ -74,7 +74,7 @@ namespace LocalBackend
         {
             try
             {
-                var client = new RestClient(@"http://" + Printer!.Ip + @"/");
+                using var client = new RestClient(@"http://" + Printer!.Ip + @"/");
                 var request =
                     new RestRequest(
                         "printer/objects/query?gcode_move&toolhead&extruder=target,temperature&heater_bed&print_stats&display_status",
@@ -103,8 +103,8 @@ namespace LocalBackend
 
         private Model.Helper.PrinterJobState ConvertToState(Model.Printer printer, Klipper.RootKlipperResult klipperData)
         {
-            UInt16 secStampTotal = 0;
-            UInt16 secStampPast = 0;
+            int secStampTotal = 0;
+            int secStampPast = 0;
             
             var model = new PrinterJobState();
             model.PrinterId = printer.PrinterId;
@@ -118,8 +118,8 @@ namespace LocalBackend
             
             try
             {
-                secStampTotal = Convert.ToUInt16(Convert.ToDecimal(klipperData.result.status.print_stats.print_duration.ToString()) / model.Percent * 100);
-                secStampPast = Convert.ToUInt16(Convert.ToDecimal(klipperData.result.status.print_stats.print_duration.ToString()));
+                secStampTotal = Convert.ToInt32(Convert.ToDecimal(klipperData.result.status.print_stats.print_duration.ToString()) / model.Percent * 100);
+                secStampPast = Convert.ToInt32(Convert.ToDecimal(klipperData.result.status.print_stats.print_duration.ToString()));
             }
             catch (Exception e) { }
             
@@ -187,7 +187,7 @@ namespace LocalBackend
 
         public async Task SendFileAndStartAsync(Printer printer)
         {
-            var context = new Entity.DataContext();
+            using var context = new Entity.DataContext();
             
             PrintJob? job = await context.PrintJobs.Where(x => x.PrintJobId == printer.CurrentPrintJobId)
                 .Include(x => x.JobFilePrintJobs.Where(x => x.JobFile.PrinterGroupId == printer.PrinterGroupId))
@@ -198,9 +198,9 @@ namespace LocalBackend
             String path = AppDomain.CurrentDomain.BaseDirectory + 
                                 $"/data/files/{printer.PrinterGroupId}_{job.JobFilePrintJobs.First().JobFileId}.gcode";
 
-            var handler = new HttpClientHandler();
+            using var handler = new HttpClientHandler();
 
-            var httpClient = new HttpClient(handler);
+            using var httpClient = new HttpClient(handler);
             var request =new HttpRequestMessage(HttpMethod.Post, "http://" + printer.Ip + "/server/files/upload");
             var multipartContent = new MultipartFormDataContent();
             multipartContent.Add(new StringContent("true"), "print");

@@ -16,7 +16,7 @@ public static class SpoolBookingFunc
     public static async Task FilamentSpoolBooking(FilamentBooking filamentBooking, KlipperScheduler? klipperScheduler)
     {
 
-        var context = new DataContext();
+        using var context = new DataContext();
 
         var scales = await context.FilamentScales.Where(x => x.FilamentSpoolId == filamentBooking.FilamentSpool.FilamentSpoolId).ToListAsync();
 

@@ -20,11 +20,11 @@ namespace LocalBackend.Controllers.Custom {
         [HttpPost]
         public async Task<ActionResult> PostCancelPrint(Printer printer) {
             try {
-                RestClient client = new("http://" + printer.Ip + "/");
+                using RestClient client = new("http://" + printer.Ip + "/");
                 RestRequest request = new("/printer/print/cancel", Method.Get);
                 RestResponse res = await client.PostAsync(request);
-            } catch (Exception) {
-
+            } catch (Exception e) {
+                return Problem(e.Message);
             }
             return Ok();
         }

@@ -20,7 +20,7 @@ namespace LocalBackend.Controllers
         [Route("/api/printjobs")]
         // GET: api/PrintJobs
         [HttpGet]
-        public async Task<ActionResult<IEnumerable<object>>> GetPrintJobs(IsFinished finished)
+        public async Task<ActionResult<IEnumerable<object>>> GetPrintJobs(IsFinished? finished)
         {
             var x = _context.PrintJobs.Select(x => new
             {

@@ -24,7 +24,7 @@ public static class VersionCheck
     {
         var options = new RestClientOptions("https://updates.example");
 
-        var client = new RestClient(options);
+        using var client = new RestClient(options);
         var request = new RestRequest("api/VersionChecks/" + _version);
         request.AddHeader("Authorization", "Bearer " + token);
         RestResponse response = await client.ExecuteAsync(request);

@@ -4,6 +4,7 @@ using Microsoft.EntityFrameworkCore;
 using Model;
 using Newtonsoft.Json;
 using RestSharp;
+using Serilog;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -20,7 +21,7 @@ public class BambuScheduler
     public BambuScheduler()
     {
         dataContext = new DataContext();
-        LoaderAsync();
+        LoaderAsync().ContinueWith(t => Log.Error(t.Exception, "Bambu workers could not be started."), TaskContinuationOptions.OnlyOnFaulted);
     }
 
     private async Task LoaderAsync()
@@ -30,7 +31,7 @@ public class BambuScheduler
             item.Exit();
         }
         BambuWorkers.Clear();
-        List<Process> processList = Process.GetProcesses().Where(pr => pr.ProcessName == "wbstart" || pr.ProcessName == "lbstart" || pr.ProcessName == "abstart" || pr.ProcessName == "python3").ToList();
+        List<Process> processList = Process.GetProcesses().Where(pr => pr.ProcessName == "wbstart" || pr.ProcessName == "lbstart" || pr.ProcessName == "abstart" || (pr.ProcessName == "python3" && IsBridgeScript(pr))).ToList();
         foreach (var item in processList)
         {
             item.Kill();
@@ -42,6 +43,19 @@ public class BambuScheduler
             BambuWorker worker = new BambuWorker(item, "localhost");
             BambuWorkers.Add(worker);
             worker.Start();
+        }
+    }
+
+    // a python3 process is a bridge only when it runs bstart.py (BambuWorker.StartPy)
+    private static bool IsBridgeScript(Process process)
+    {
+        try
+        {
+            return File.ReadAllText($"/proc/{process.Id}/cmdline").Split('\0').Contains("bstart.py");
+        }
+        catch (Exception)
+        {
+            return false;
         }
     }
 

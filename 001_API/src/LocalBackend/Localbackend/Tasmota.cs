@@ -93,6 +93,7 @@ public class TasmotaScheduler
             return;
         }
         worker.Stop = true;
+        TasmotaWorkers.Remove(worker);
     }
 }
 
@@ -116,7 +117,7 @@ public class TasmotaWorker
 
     private async void Work()
     {
-        DataContext context = new DataContext();
+        using DataContext context = new DataContext();
         Power = context.Powers.Where(x => x.PowerId == Power.PowerId).FirstOrDefault();
 
         _ = Task.Run(async () =>
@@ -151,7 +152,7 @@ public class TasmotaWorker
             if (Power != null)
             {
                 var options = new RestClientOptions("http://" + Power.IP + "/");
-                var client = new RestClient(options);
+                using var client = new RestClient(options);
                 var request = new RestRequest("cm?cmnd=Status%208");
                 RestResponse response = await client.GetAsync(request);
 

@@ -25,7 +25,7 @@ public class TasmotaCommands
 
     private async Task<bool> SendSwitchAsync(string state)
     {
-        var client = new RestClient($"http://{_power.IP}");
+        using var client = new RestClient($"http://{_power.IP}");
         var request = new RestRequest($"cm?cmnd=Power%20{state}", Method.Get);
         try
         {

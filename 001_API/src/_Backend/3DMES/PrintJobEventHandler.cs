@@ -22,8 +22,9 @@ namespace LocalBackend.Event
             MQTT mqtt = (MQTT)sender;
             PrintJobLog printerPrintJob = new() { TimeStart = DateTime.Now, PrinterId = e.PrinterId };
 
-            DataContext l = new();
+            using DataContext l = new();
             Printer? printer = l.Printers.Include(x => x.FilamentScale).Where(x=>x.PrinterId == e.PrinterId).FirstOrDefault();
+            if (printer == null) return;
             PrintJobLog? lastprint = l.PrintJobLogs.OrderBy(x => x.Created).Where(x => x.PrinterId == e.PrinterId).LastOrDefault();
             //wird nur in einer gewissen zeit erneut gestartet wird ein alter log wieder verwendet
             if (lastprint != null && !(lastprint.Created < DateTime.Now.AddMinutes(-3)))
@@ -51,7 +52,7 @@ namespace LocalBackend.Event
             }
             catch (Exception ex)
             {
-                Log.Warning("printerPrintJob not found", ex);
+                Log.Warning(ex, "printerPrintJob not found");
             }
 
             try
@@ -65,7 +66,7 @@ namespace LocalBackend.Event
             catch (Exception ex)
             {
 
-                Log.Warning("PowerStart not found", ex);
+                Log.Warning(ex, "PowerStart not found");
             }
 
 
@@ -79,7 +80,7 @@ namespace LocalBackend.Event
             MQTT mqtt = (MQTT)sender;
 
             int filamentEnd = 0;
-            DataContext l = new();
+            using DataContext l = new();
             var printer = l.Printers.Include(x => x.FilamentScale).ThenInclude(x => x.FilamentSpool).ThenInclude(x=>x.FilamentType).AsNoTracking().Where(x => x.PrinterId == e.PrinterId).FirstOrDefault();
 
             if (printer?.FilamentScale != null) {
@@ -124,7 +125,7 @@ namespace LocalBackend.Event
                 catch (Exception ex)
                 {
 
-                    Log.Warning("calc cost error", ex);
+                    Log.Warning(ex, "calc cost error");
                 }
 
                 try
@@ -149,7 +150,7 @@ namespace LocalBackend.Event
                 catch (Exception ex)
                 {
 
-                    Log.Warning("calc total cost error", ex);
+                    Log.Warning(ex, "calc total cost error");
                 }
 
                 await l.SaveChangesAsync();

@@ -38,6 +38,7 @@ public class BambuWorker
 
             // Die EXE starten
             p.Start();
+            BambuProcess?.Dispose();
             BambuProcess = p;
         }
         catch (Exception e)
@@ -93,11 +94,12 @@ public class BambuWorker
     private void P_Exited(object? sender, EventArgs e)
     {
         Thread.Sleep(10000);
-        Start();
+        if (((Process)sender!).EnableRaisingEvents) Start();
     }
 
     public void Exit()
     {
         if (BambuProcess != null) BambuProcess.EnableRaisingEvents = false;
+        BambuProcess?.Kill();
     }
 }

@@ -16,7 +16,7 @@ public class Filament
 
     public async void BookFilament(int filamentSpoolId, double value)
     {
-        DataContext entity = new DataContext();
+        using DataContext entity = new DataContext();
         FilamentSpool spool = await entity.FilamentSpools.Include(x => x.FilamentType).Where(x => x.FilamentSpoolId == filamentSpoolId).FirstOrDefaultAsync();
         if (spool == null)
         {

@@ -28,10 +28,10 @@ namespace LocalBackend.Controllers
         // GET: api/Humidity/1
         [Route("/api/humidity/{id}")]
         [HttpGet]
-        public async Task<ActionResult<List<JobFile>>> GetHumidity(int id)
+        public async Task<ActionResult<List<FilamentHumidity>>> GetHumidity(int id)
         {
-            return _context.JobFiles
-                .Include(x => x.PrinterGroup)
+            return _context.FilamentHumiditys
+                .Where(x => x.Identifier == id.ToString())
                 .ToList();
         }
 

@@ -22,7 +22,7 @@ namespace LocalBackend.Controllers
             int count = await _context.LineManagers.CountAsync();
             if (count < 10)
             {
-                for (int i = 0; i < 10; i++)
+                for (int i = count; i < 10; i++)
                 {
                     _context.LineManagers.Add(new LineManager());
                 }

@@ -529,9 +529,6 @@ namespace Entity.Migrations
         protected override void Down(MigrationBuilder migrationBuilder)
         {
             migrationBuilder.DropTable(
-                name: "FilamentScales");
-
-            migrationBuilder.DropTable(
                 name: "JobFilePrintJobs");
 
             migrationBuilder.DropTable(
@@ -551,6 +548,9 @@ namespace Entity.Migrations
 
             migrationBuilder.DropTable(
                 name: "Printers");
+
+            migrationBuilder.DropTable(
+                name: "FilamentScales");
 
             migrationBuilder.DropTable(
                 name: "PrintJobs");

@@ -105,6 +105,25 @@ namespace Entity.Migrations
             migrationBuilder.DropTable(name: "SpoolLogs");
             migrationBuilder.DropTable(name: "Trackings");
             migrationBuilder.DropTable(name: "FilamentHumiditys");
+
+            foreach (var column in new[] { "FilamentScale1Id", "FilamentScale2Id", "FilamentScale3Id" })
+            {
+                migrationBuilder.DropIndex(name: "IX_Printers_" + column, table: "Printers");
+                migrationBuilder.DropColumn(name: column, table: "Printers");
+            }
+
+            foreach (var column in new[] { "Humidity", "Temperature", "Power" })
+            {
+                migrationBuilder.DropColumn(name: column, table: "FilamentSpools");
+            }
+
+            migrationBuilder.DropColumn(name: "Cost", table: "FilamentTypes");
+
+            migrationBuilder.DropIndex(name: "IX_PrintJobLogs_FilamentSpoolId", table: "PrintJobLogs");
+            foreach (var column in new[] { "FilamentSpoolId", "IsFinished", "CostFilament", "CostPower" })
+            {
+                migrationBuilder.DropColumn(name: column, table: "PrintJobLogs");
+            }
         }
     }
 }

@@ -121,6 +121,11 @@ namespace LocalBackend.Controllers
                 return Problem("Entity set 'DataContext.FileGroups' is null.");
             }
 
+            if (!FileGroupExists(fileGroup.FileGroupId))
+            {
+                return NotFound();
+            }
+
             List<FileGroup> fileGroupx = await _context.FileGroups.Where(x => x.Focus == 1).ToListAsync();
 
             foreach (FileGroup fileGroup1 in fileGroupx)

@@ -94,7 +94,7 @@ public class FilamentSpoolsController : ControllerBase
                 .ThenInclude(x => x.FilamentType).Where(x => x.FilamentScaleId == filamentSpool.FilamentScaleId)
                 .AsNoTracking().FirstOrDefault();
 
-            if (fs != null)
+            if (fs?.FilamentSpool != null)
                 _mqtt.SendSpoolToScale(fs.Description, int.Parse(filamentSpool.Identifier),
                     filamentSpool.WeightOffset.Value, fs.FilamentSpool.FilamentType?.Color,
                     fs.FilamentSpool.FilamentType?.Manufacturer, fs.FilamentSpool.FilamentType?.Description,
