@@ -22,7 +22,7 @@ public class MqttTests
         using var mqtt = await TestMqtt.Connect("printJobLog/#");
         var spool = await AppFixture.Add(new FilamentSpool { Nfc = "log", WeightNew = 1000, FilamentType = new FilamentType { Cost = 20m } });
         var scale = await AppFixture.Add(new FilamentScale { Description = "logscale", FilamentSpoolId = spool.FilamentSpoolId });
-        var printer = await AppFixture.Add(new Printer { Printername = "logger", FilamentScaleId = scale.FilamentScaleId });
+        var printer = await AppFixture.Add(new Printer { Printername = "logger", Nozzle = 0.4m, FilamentScaleId = scale.FilamentScaleId });
         int id = printer.PrinterId;
         await mqtt.Publish("scale/logscale/measure", new { value = 900 });
         await mqtt.Publish($"printer/{id}/status", Status(id, PrinterState.Idle));

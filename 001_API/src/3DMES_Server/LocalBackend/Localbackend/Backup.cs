@@ -85,7 +85,7 @@ public class Backup
         }
         catch (Exception)
         {
-            return data;
+            throw;
         }
 
         return data;
