@@ -54,7 +54,7 @@ public class ApiTests
 
         Assert.Equal(HttpStatusCode.NoContent, (await _app.Send(HttpMethod.Delete, "/api/printers/" + id)).Status);
         Assert.DoesNotContain(await _app.Get("/api/printers"), p => (int)p["printerId"] == id);
-        Assert.Equal(IsDeleted.Deleted, AppFixture.Db().Printers.IgnoreQueryFilters().Single(x => x.PrinterId == id).Delete);
+        Assert.Equal(IsDeleted.YES, AppFixture.Db().Printers.IgnoreQueryFilters().Single(x => x.PrinterId == id).Delete);
     }
 
     [Fact]

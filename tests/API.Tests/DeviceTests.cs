@@ -47,10 +47,10 @@ public class DeviceTests
 
         await _app.Post("/api/printer/free", await _app.Get("/api/printers/" + id));
         AppFixture.WaitFor(() => Stand.Printer(0).Files.ContainsKey(gcodeName));
-        var printing = mqtt.WaitFor($"printer/{id}/status", j => (int)j["status"] == (int)PrinterState.Working);
+        var printing = mqtt.WaitFor($"printer/{id}/status", j => (int)j["status"] == (int)PrinterState.Printing);
         Assert.Equal(gcodeName, (string)printing["file"]);
         AppFixture.WaitFor(() => Weight(spool.FilamentSpoolId) < 1000);
-        mqtt.WaitFor($"printer/{id}/status", j => (int)j["status"] == (int)PrinterState.printEnd && (decimal)j["percent"] == 100, 30);
+        mqtt.WaitFor($"printer/{id}/status", j => (int)j["status"] == (int)PrinterState.Printed && (decimal)j["percent"] == 100, 30);
     }
 
     [Fact]
@@ -91,8 +91,8 @@ public class DeviceTests
         Stand.Printer(4).State = "error";
         mqtt.WaitFor(topic, j => (int)j["status"] == (int)PrinterState.Offline);
         Stand.Printer(4).Print("states.gcode", System.Text.Encoding.UTF8.GetBytes("G1\nG1\nG1\nG1\nG1\n"));
-        mqtt.WaitFor(topic, j => (int)j["status"] == (int)PrinterState.Working);
-        mqtt.WaitFor(topic, j => (int)j["status"] == (int)PrinterState.printEnd && (decimal)j["percent"] == 100);
+        mqtt.WaitFor(topic, j => (int)j["status"] == (int)PrinterState.Printing);
+        mqtt.WaitFor(topic, j => (int)j["status"] == (int)PrinterState.Printed && (decimal)j["percent"] == 100);
         Stand.Printer(4).State = "standby";
         mqtt.WaitFor(topic, j => (int)j["status"] == (int)PrinterState.Error);
         Assert.Equal(500, Weight(spool.FilamentSpoolId));
@@ -117,7 +117,7 @@ public class DeviceTests
         var power = await AppFixture.Add(new Power { Name = "retry", IP = "127.0.0.1:" + AppFixture.FreePort() });
         var printer = await AppFixture.Add(new Printer { Printername = "retry", PowerId = power.PowerId, PowerAutoOff = 1, PowerAutoOffTemp = 100 });
         int id = printer.PrinterId;
-        foreach (var (state, nozzle) in new[] { (PrinterState.Idle, 200), (PrinterState.Working, 200), (PrinterState.Printed, 200), (PrinterState.Printed, 50), (PrinterState.Printed, 50) })
+        foreach (var (state, nozzle) in new[] { (PrinterState.Idle, 200), (PrinterState.Printing, 200), (PrinterState.Printed, 200), (PrinterState.Printed, 50), (PrinterState.Printed, 50) })
         {
             await mqtt.Publish($"printer/{id}/status", new { printerId = id, status = state, nozzle });
             await Task.Delay(300);

@@ -27,7 +27,7 @@ public class MqttTests
         await mqtt.Publish("scale/logscale/measure", new { value = 900 });
         await mqtt.Publish($"printer/{id}/status", Status(id, PrinterState.Idle));
         await Task.Delay(300);
-        await mqtt.Publish($"printer/{id}/status", Status(id, PrinterState.Working));
+        await mqtt.Publish($"printer/{id}/status", Status(id, PrinterState.Printing));
         var opened = mqtt.WaitFor($"printJobLog/{id}");
         Assert.Equal(900, (double)opened["filamentStart"]);
         Assert.Equal(spool.FilamentSpoolId, (int)opened["filamentSpoolId"]);
@@ -37,7 +37,7 @@ public class MqttTests
         Assert.Equal(0, AppFixture.Db().PrintJobLogs.Single(x => x.PrinterId == id).IsFinished);
         // a print start of a printer that is not in the database opens no log
         await mqtt.Publish("printer/987650/status", Status(987650, PrinterState.Idle));
-        await mqtt.Publish("printer/987650/status", Status(987650, PrinterState.Working));
+        await mqtt.Publish("printer/987650/status", Status(987650, PrinterState.Printing));
 
         await Task.Delay(3500);
         await mqtt.Publish("scale/logscale/measure", new { value = 850 });

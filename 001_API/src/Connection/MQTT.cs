@@ -239,7 +239,7 @@ namespace LocalBackend.Connection
                         {
                             var printerJobStageLastState = printerJobStateLast.Status;
 
-                            if (printerJobState.Status == PrinterState.printing && printerJobStateLast.Status != PrinterState.printing)
+                            if (printerJobState.Status == PrinterState.Printing && printerJobStateLast.Status != PrinterState.Printing)
                             {
                                 PrinterJobFlag[printerJobState.PrinterId] = 1;
                                 
@@ -247,21 +247,21 @@ namespace LocalBackend.Connection
                                 OnPrintStart(this, new MQTTPrinterEvent()
                                 {
                                     PrinterId = printerJobState.PrinterId,
-                                    PrinterState = PrinterState.printing
+                                    PrinterState = PrinterState.Printing
                                 });
                             }
                         }
                         
 
-                        if (printerJobStateLast != null && printerJobStateLast.Status == PrinterState.printing &&
-                            printerJobState.Status != PrinterState.printing)
+                        if (printerJobStateLast != null && printerJobStateLast.Status == PrinterState.Printing &&
+                            printerJobState.Status != PrinterState.Printing)
                         {
                             PrinterJobFlag[printerJobState.PrinterId] = 0;
                             
                            OnPrintFinised(this, new MQTTPrinterEvent()
                             {
                                 PrinterId = printerJobState.PrinterId,
-                                PrinterState = PrinterState.printEnd
+                                PrinterState = PrinterState.Printed
                             });
 
                            DataContext contextF = new DataContext();
@@ -285,8 +285,8 @@ namespace LocalBackend.Connection
                         var nozzle =
                             PowerOffTricker.TryGetValue(printerJobState.PrinterId, out var fff);
                         
-                        if (nozzle && printerJobStateLast != null  && (printerJobState.Status == PrinterState.printEnd ||
-                            printerJobState.Status == PrinterState.free) && fff > printerJobStateLast.Nozzle)
+                        if (nozzle && printerJobStateLast != null  && (printerJobState.Status == PrinterState.Printed ||
+                            printerJobState.Status == PrinterState.Idle) && fff > printerJobStateLast.Nozzle)
                         {
                             using (DataContext context = new DataContext())
                             {
@@ -468,7 +468,7 @@ namespace LocalBackend.Connection
         public async Task SetPrinterFree(Printer printer)
         {
             await Connection.MQTT.MqttClient.PublishStringAsync(
-                $"printer/{printer.PrinterId}/datain/state", "40");
+                $"printer/{printer.PrinterId}/datain/state", ((int)PrinterState.Idle).ToString());
         }
 
         public async Task InfoFileUpload(FileGroup fileGroup, string gcode, int jobFileId, int printerGroupId)

@@ -21,7 +21,7 @@ namespace LocalBackend
         {
             Worker = new List<KlipperWorker>();
             using DataContext context = new DataContext();
-            List<Printer> printer = await context.Printers.Where(x => x.PrinterType == PrinterType.KLIPPER).AsNoTracking().ToListAsync();
+            List<Printer> printer = await context.Printers.Where(x => x.PrinterType == PrinterType.Klipper).AsNoTracking().ToListAsync();
             foreach (var p in printer)
             {
                 var w = new KlipperWorker(_mqtt, _filament);
@@ -32,7 +32,7 @@ namespace LocalBackend
 
         public void ResetOrCreatePrinter(Printer printer)
         {
-            if (printer.PrinterType == PrinterType.KLIPPER)
+            if (printer.PrinterType == PrinterType.Klipper)
             {
                 var w = Worker.Where(x => x.Printer.PrinterId == printer.PrinterId).FirstOrDefault();
                 if (w == null)
@@ -50,7 +50,7 @@ namespace LocalBackend
 
         public void StopPrinter(Printer printer)
         {
-            if (printer.PrinterType == PrinterType.KLIPPER)
+            if (printer.PrinterType == PrinterType.Klipper)
             {
                 var w = Worker.Where(x => x.Printer.PrinterId == printer.PrinterId).FirstOrDefault();
                 if (w != null) w.Stop = true;

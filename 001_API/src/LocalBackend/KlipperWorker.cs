@@ -160,7 +160,7 @@ namespace LocalBackend
                     }
                     break;
                 case "printing":
-                    model.Status = PrinterState.Working;
+                    model.Status = PrinterState.Printing;
                     break;
                 case "error":
                     model.Status = PrinterState.Offline;

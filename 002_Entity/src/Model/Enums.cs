@@ -4,30 +4,21 @@ public enum IsDeleted
 {
     NO = 0,
     YES = 1,
-    Yes = YES,
-    Delete = YES,
-    Deleted = YES,
 }
 
 public enum PrinterType
 {
     Klipper = 0,
-    KLIPPER = Klipper,
     Bambu = 1,
-    BambuLab = Bambu,
 }
 
 public enum PrinterState
 {
-    printEnd = 0,
-    Printed = printEnd,
+    Printed = 0,
     Offline = 10,
     Error = 20,
-    free = 40,
-    Idle = free,
-    printing = 50,
-    Printing = printing,
-    Working = printing,
+    Idle = 40,
+    Printing = 50,
 }
 
 public enum IsFinished

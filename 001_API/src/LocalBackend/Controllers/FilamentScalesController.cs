@@ -156,7 +156,7 @@ namespace LocalBackend.Controllers
                 pr.FilamentScale3 = null;
             }
 
-            filamentScale.Delete = Model.IsDeleted.Yes;
+            filamentScale.Delete = Model.IsDeleted.YES;
             await _context.SaveChangesAsync();
 
             return NoContent();

@@ -208,7 +208,7 @@ public class FilamentSpoolsController : ControllerBase
             return NotFound();
         }
 
-        filamentSpool.Delete = IsDeleted.Yes;
+        filamentSpool.Delete = IsDeleted.YES;
         await _context.SaveChangesAsync();
 
         return NoContent();

@@ -88,7 +88,7 @@ namespace LocalBackend.Controllers
                 return NotFound();
             }
 
-            filamentType.Delete = IsDeleted.Delete;
+            filamentType.Delete = IsDeleted.YES;
             await _context.SaveChangesAsync();
 
             return NoContent();

@@ -228,10 +228,10 @@ namespace LocalBackend.Controllers
 
             foreach (JobFile jobFile in fileGroup.JobFiles)
             {
-                jobFile.Delete = IsDeleted.Delete;
+                jobFile.Delete = IsDeleted.YES;
             }
 
-            fileGroup.Delete = IsDeleted.Delete;
+            fileGroup.Delete = IsDeleted.YES;
             await _context.SaveChangesAsync();
 
             return NoContent();

@@ -110,7 +110,7 @@ namespace LocalBackend.Controllers
             if (printerGroup == null)
                 return NotFound();
 
-            printerGroup.Delete = IsDeleted.Yes;
+            printerGroup.Delete = IsDeleted.YES;
 
             await _context.SaveChangesAsync();
 

@@ -77,7 +77,7 @@ public class PrintersController : ControllerBase
             case PrinterType.Klipper:
                     _klipperScheduler.ResetOrCreatePrinter(printer);
                 break;
-                case PrinterType.BambuLab:
+                case PrinterType.Bambu:
                     _bambuScheduler.Restart();
                     break;
         }
@@ -97,7 +97,7 @@ public class PrintersController : ControllerBase
             case PrinterType.Klipper:
                 _klipperScheduler.ResetOrCreatePrinter(printer);
                 break;
-                case PrinterType.BambuLab:
+                case PrinterType.Bambu:
                     _bambuScheduler.Restart();
                     break;
         }
@@ -144,14 +144,14 @@ public class PrintersController : ControllerBase
         {
             return NotFound();
         }
-      printer.Delete = IsDeleted.Deleted;
+      printer.Delete = IsDeleted.YES;
       await _context.SaveChangesAsync();
       switch (printer.PrinterType)
       {
           case PrinterType.Klipper:
               _klipperScheduler.StopPrinter(printer);
               break;
-              case PrinterType.BambuLab:
+              case PrinterType.Bambu:
                   _bambuScheduler.Restart();
                   break;
       }
