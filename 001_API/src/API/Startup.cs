@@ -38,7 +38,7 @@ public class Startup
 
         services.AddEndpointsApiExplorer();
         services.AddSwaggerGen();
-        services.AddDbContext<DataContext>((Action<Microsoft.EntityFrameworkCore.DbContextOptionsBuilder>?)null, ServiceLifetime.Scoped, ServiceLifetime.Scoped);
+        services.AddDbContext<DataContext>();
 
         services.AddSingleton<LocalBackend.Startup.StartSetup>();
         services.AddSingleton<LocalBackend.Filament>();

@@ -237,8 +237,6 @@ namespace LocalBackend.Connection
 
                         if (printerJobStateLast != null)
                         {
-                            var printerJobStageLastState = printerJobStateLast.Status;
-
                             if (printerJobState.Status == PrinterState.Printing && printerJobStateLast.Status != PrinterState.Printing)
                             {
                                 PrinterJobFlag[printerJobState.PrinterId] = 1;
@@ -264,29 +262,23 @@ namespace LocalBackend.Connection
                                 PrinterState = PrinterState.Printed
                             });
 
-                           DataContext contextF = new DataContext();
-
-                           try
+                           using (DataContext contextF = new DataContext())
                            {
                                var p = contextF.Printers.Where(x => x.PrinterId == printerJobState.PrinterId)
                                    .AsNoTracking().FirstOrDefault();
 
                                if (p != null && p.PowerAutoOff == 1)
                                {
-                                   PowerOffTricker[printerJobStateLast.PrinterId] = p.PowerAutoOffTemp;
+                                   PowerOffTrigger[printerJobStateLast.PrinterId] = p.PowerAutoOffTemp;
                                }
-                           }
-                           finally
-                           {
-                               contextF.Dispose();
                            }
                         }
                         
-                        var nozzle =
-                            PowerOffTricker.TryGetValue(printerJobState.PrinterId, out var fff);
+                        var powerOffPending =
+                            PowerOffTrigger.TryGetValue(printerJobState.PrinterId, out var powerOffTemp);
                         
-                        if (nozzle && printerJobStateLast != null  && (printerJobState.Status == PrinterState.Printed ||
-                            printerJobState.Status == PrinterState.Idle) && fff > printerJobStateLast.Nozzle)
+                        if (powerOffPending && printerJobStateLast != null  && (printerJobState.Status == PrinterState.Printed ||
+                            printerJobState.Status == PrinterState.Idle) && powerOffTemp > printerJobStateLast.Nozzle)
                         {
                             using (DataContext context = new DataContext())
                             {
@@ -298,15 +290,15 @@ namespace LocalBackend.Connection
                                     var switchedOff = false;
                                     try
                                     {
-                                        var tascotax = new TasmotaCommands(printer.Power);
-                                        switchedOff = await tascotax.SwitchOff();
+                                        var tasmotaCommands = new TasmotaCommands(printer.Power);
+                                        switchedOff = await tasmotaCommands.SwitchOff();
                                     }
                                     catch (Exception exception)
                                     {
                                         // ignore
                                     }
                                 
-                                    if (switchedOff) PowerOffTricker.Remove(printer.PrinterId);
+                                    if (switchedOff) PowerOffTrigger.Remove(printer.PrinterId);
                                 }
                             }
                         }
@@ -404,14 +396,10 @@ namespace LocalBackend.Connection
             };
             _handlerAttached = true;
 
-            MqttClientConnectResult connectResult = await MqttClient.ConnectAsync(options, CancellationToken.None);
+            await MqttClient.ConnectAsync(options, CancellationToken.None);
             await MqttClient.SubscribeAsync("server/#", MqttQualityOfServiceLevel.AtLeastOnce);
             await MqttClient.SubscribeAsync("scale/#", MqttQualityOfServiceLevel.AtLeastOnce);
             await MqttClient.SubscribeAsync("printer/#", MqttQualityOfServiceLevel.AtLeastOnce);
-
-            MqttClientSubscribeOptions mqttSubscribeOptionsServer =
-                MqttFactory.CreateSubscribeOptionsBuilder()
-                    .Build();
 
             Console.WriteLine("The MQTT client is connected.");
         }
@@ -457,9 +445,9 @@ namespace LocalBackend.Connection
                 gcode = sr.ReadToEnd();
             }
 
-            var gode = new MqttPrintjob() {Print = file, Gcode = gcode};
+            var printjob = new MqttPrintjob() {Print = file, Gcode = gcode};
 
-            string jsonString = JsonConvert.SerializeObject(gode);
+            string jsonString = JsonConvert.SerializeObject(printjob);
 
             await Connection.MQTT.MqttClient.PublishStringAsync(
                 $"printer/{printer.PrinterId}/datain/print", jsonString);
@@ -526,7 +514,7 @@ namespace LocalBackend.Connection
         
         public static Dictionary<string, Queue<ScaleDataPuffer>> ScalePuffer { get; set; } = new Dictionary<string, Queue<ScaleDataPuffer>>();
 
-        public static Dictionary<int, int> PowerOffTricker { get; set; } = new Dictionary<int, int>();  
+        public static Dictionary<int, int> PowerOffTrigger { get; set; } = new Dictionary<int, int>();  
         public static Dictionary<int, int> PrinterJobFlag { get; set; } = new Dictionary<int, int>();  
     }
 }

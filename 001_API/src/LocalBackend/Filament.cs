@@ -16,8 +16,8 @@ public class Filament
 
     public async void BookFilament(int filamentSpoolId, double value)
     {
-        using DataContext entity = new DataContext();
-        FilamentSpool spool = await entity.FilamentSpools.Include(x => x.FilamentType).Where(x => x.FilamentSpoolId == filamentSpoolId).FirstOrDefaultAsync();
+        using DataContext context = new DataContext();
+        FilamentSpool spool = await context.FilamentSpools.Include(x => x.FilamentType).Where(x => x.FilamentSpoolId == filamentSpoolId).FirstOrDefaultAsync();
         if (spool == null)
         {
             return;
@@ -27,7 +27,7 @@ public class Filament
             return;
         }
         if (spool != null) spool.Weight = spool.Weight - value;
-        await entity.SaveChangesAsync();
+        await context.SaveChangesAsync();
         spool.FilamentType?.FilamentSpools.Clear();
         _mqtt.SendFilamentUpdate(spool);
     }   

@@ -10,10 +10,10 @@ namespace LocalBackend
         public ICollection<KlipperWorker> Worker { get; set; }
         private readonly Filament _filament;
         private readonly MQTT _mqtt;
-        public KlipperScheduler(MQTT mmqtt, Filament filament) 
+        public KlipperScheduler(MQTT mqtt, Filament filament) 
         {
             _filament = filament;
-            _mqtt = mmqtt;
+            _mqtt = mqtt;
             Load();
         }
 

@@ -21,10 +21,10 @@ namespace LocalBackend
         private readonly Connection.MQTT _mqtt;
         private Filament _filament;
 
-        public KlipperWorker(Connection.MQTT mmqtt, Filament filament)
+        public KlipperWorker(Connection.MQTT mqtt, Filament filament)
         {
             _filament = filament;
-            _mqtt = mmqtt;
+            _mqtt = mqtt;
         }
 
         public void Start(Printer printer)
@@ -175,14 +175,14 @@ namespace LocalBackend
         {
             var client = new RestClient(@"http://" + Printer!.Ip + @"/");
             var request = new RestRequest("/printer/print/cancel");
-            RestResponse response = await client.PostAsync(request);
+            await client.PostAsync(request);
         }
 
         private async void DeleteFile(String name)
         {
             var client = new RestClient(@"http://" + Printer!.Ip + @"/");
             var request = new RestRequest("server/files/" + name);
-            RestResponse response = await client.DeleteAsync(request);
+            await client.DeleteAsync(request);
         }
 
         public async Task SendFileAndStartAsync(Printer printer)
@@ -209,7 +209,6 @@ namespace LocalBackend
 
             var response = await httpClient.SendAsync(request);
             response.EnsureSuccessStatusCode();
-            string id = await response.Content.ReadAsStringAsync();
         }
     }
 }

@@ -41,8 +41,7 @@ public class FilamentSpoolsController : ControllerBase
     [HttpGet]
     public async Task<ActionResult<IEnumerable<FilamentSpool>>> GetFilamentSpoolsList()
     {
-        var l = await _context.FilamentSpools.Include(x => x.FilamentType).OrderBy(x => x.FilamentType.Manufacturer).ToListAsync();
-        return l;
+        return await _context.FilamentSpools.Include(x => x.FilamentType).OrderBy(x => x.FilamentType.Manufacturer).ToListAsync();
     }
 
     // GET: api/FilamentSpools/5
@@ -121,8 +120,8 @@ public class FilamentSpoolsController : ControllerBase
     {
         await SpoolBookingFunc.FilamentSpoolBooking(filamentBooking, _klipperScheduler);
 
-        var l = await _context.FilamentScales.Where(x => x.FilamentSpoolId == filamentBooking.FilamentSpool.FilamentSpoolId).ToListAsync();
-        foreach (var scale in l)
+        var scales = await _context.FilamentScales.Where(x => x.FilamentSpoolId == filamentBooking.FilamentSpool.FilamentSpoolId).ToListAsync();
+        foreach (var scale in scales)
         {
             scale.FilamentSpool = null;
         }
@@ -137,9 +136,9 @@ public class FilamentSpoolsController : ControllerBase
 
         filamentSpool.FilamentScaleId = null;
 
-        List<FilamentStorePosition> l2 =
+        List<FilamentStorePosition> positions =
             await _context.FilamentStorePositions.Where(x => x.FilamentSpools.Contains(filamentSpool)).ToListAsync();
-        foreach (var position in l2)
+        foreach (var position in positions)
         {
             position.FilamentSpools.Remove(filamentSpool);
         }

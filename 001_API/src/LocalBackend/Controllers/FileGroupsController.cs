@@ -94,11 +94,11 @@ namespace LocalBackend.Controllers
                 return Problem("Entity set 'DataContext.FileGroups' is null.");
             }
 
-            List<FileGroup> fileGroupx = await _context.FileGroups.Where(x => x.Focus == 1).ToListAsync();
+            List<FileGroup> focusedGroups = await _context.FileGroups.Where(x => x.Focus == 1).ToListAsync();
 
-            foreach (FileGroup fileGroup1 in fileGroupx )
+            foreach (FileGroup focusedGroup in focusedGroups)
             {
-                fileGroup1.Focus = 0;
+                focusedGroup.Focus = 0;
             }
 
             await _context.SaveChangesAsync();
@@ -126,18 +126,18 @@ namespace LocalBackend.Controllers
                 return NotFound();
             }
 
-            List<FileGroup> fileGroupx = await _context.FileGroups.Where(x => x.Focus == 1).ToListAsync();
+            List<FileGroup> focusedGroups = await _context.FileGroups.Where(x => x.Focus == 1).ToListAsync();
 
-            foreach (FileGroup fileGroup1 in fileGroupx)
+            foreach (FileGroup focusedGroup in focusedGroups)
             {
-                fileGroup1.Focus = 0;
+                focusedGroup.Focus = 0;
             }
 
             await _context.SaveChangesAsync();
 
-            FileGroup fileGroup2 = await _context.FileGroups.Where(x => x.FileGroupId == fileGroup.FileGroupId).FirstOrDefaultAsync();
+            FileGroup groupToFocus = await _context.FileGroups.Where(x => x.FileGroupId == fileGroup.FileGroupId).FirstOrDefaultAsync();
 
-            fileGroup2.Focus = 1;
+            groupToFocus.Focus = 1;
 
             await _context.SaveChangesAsync();
 
@@ -153,11 +153,11 @@ namespace LocalBackend.Controllers
                 return Problem("Entity set 'DataContext.FileGroups' is null.");
             }
 
-            List<FileGroup> fileGroupx = await _context.FileGroups.Where(x => x.Focus == 1).ToListAsync();
+            List<FileGroup> focusedGroups = await _context.FileGroups.Where(x => x.Focus == 1).ToListAsync();
 
-            foreach (FileGroup fileGroup1 in fileGroupx)
+            foreach (FileGroup focusedGroup in focusedGroups)
             {
-                fileGroup1.Focus = 0;
+                focusedGroup.Focus = 0;
             }
 
             await _context.SaveChangesAsync();

@@ -19,7 +19,7 @@ namespace LocalBackend.Controllers
         [HttpPost]
         public async Task<ActionResult<Gcode>> GetGCode(string name)
         {
-            Gcode con = new Gcode();
+            Gcode gcode = new Gcode();
             string baseDirectory = Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory + "/data/files/");
             string path = Path.GetFullPath(Path.Combine(baseDirectory, name ?? string.Empty));
 
@@ -32,8 +32,7 @@ namespace LocalBackend.Controllers
             {
                 using (StreamReader r = new StreamReader(path))
                 {
-                    var json = r.ReadToEnd();
-                    con.Code = json;
+                    gcode.Code = r.ReadToEnd();
                 }
             }
             else
@@ -41,7 +40,7 @@ namespace LocalBackend.Controllers
                 return NotFound();
             }
 
-            return con;
+            return gcode;
         }
     }
 }

@@ -43,7 +43,7 @@ namespace LocalBackend.Controllers
         // POST: api/Humidity
         [Route("/api/humidity")]
         [HttpPost]
-        public async Task<ActionResult> GetHumidity(HumidityData humidityData)
+        public async Task<ActionResult> PostHumidity(HumidityData humidityData)
         {
             if (humidityData == null || humidityData.Identifier == null)
             {

@@ -58,7 +58,6 @@ namespace LocalBackend.Controllers
             }
 
 
-            // 1.index作業檔將FILE存到指定位置2.啟動異步上傳至opentact3.將gcode檔覆蓋至指定位置4.PRINTER列印3,4,5
             var files = Request.Form.Files;
             foreach (IFormFile file in files)
             {
@@ -68,7 +67,6 @@ namespace LocalBackend.Controllers
                     JobFile newJobFile;
                     if (fileGroup == null)
                     {
-                        //index
                         FileGroup fileG = new FileGroup()
                         {
                             Name = file.FileName
@@ -122,7 +120,6 @@ namespace LocalBackend.Controllers
                     await _context.SaveChangesAsync();
                 }
             }
-            //mqtt3,4,5
             await _mqtt.InfoFileUpload(fileGroup, gcode, jobFileId, printerGroupId);
 
             return Ok();

@@ -22,7 +22,7 @@ namespace LocalBackend.Controllers.Custom {
             try {
                 using RestClient client = new("http://" + printer.Ip + "/");
                 RestRequest request = new("/printer/print/cancel", Method.Get);
-                RestResponse res = await client.PostAsync(request);
+                await client.PostAsync(request);
             } catch (Exception e) {
                 return Problem(e.Message);
             }

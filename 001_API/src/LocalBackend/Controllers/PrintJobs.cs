@@ -22,7 +22,7 @@ namespace LocalBackend.Controllers
         [HttpGet]
         public async Task<ActionResult<IEnumerable<object>>> GetPrintJobs(IsFinished? finished)
         {
-            var x = _context.PrintJobs.Select(x => new
+            return _context.PrintJobs.Select(x => new
             {
                 x.PrintJobId, 
                 x.Created, 
@@ -56,12 +56,11 @@ namespace LocalBackend.Controllers
                         }
                     }
                 })
-                .Where(x => finished == null || (int)x.IsFinished == (int)finished)
+                .Where(x => finished == null || x.IsFinished == finished)
                 .ToList()
             })
             .Where(x => x.JobFilePrintJobs.Count > 0)
             .ToList();
-            return x;
         }
 
         // GET: api/PrintJob/5

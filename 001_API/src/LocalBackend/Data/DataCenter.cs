@@ -80,9 +80,9 @@ namespace LocalBackend.Data
             // Berechne den Unterschied zwischen den geglätteten Werten
             double valueDifference = startAverage - endAverage;
        
-            var i2 = valueDifference  / timeDifferenceInMinutes;
+            var consumptionPerMinute = valueDifference / timeDifferenceInMinutes;
             // Berechne den Verbrauch pro Zeiteinheit auf Grundlage des geglätteten Werts
-            var perTimeUnit = Math.Round(i2, 2);
+            var perTimeUnit = Math.Round(consumptionPerMinute, 2);
 
             return perTimeUnit;
         }

@@ -20,18 +20,18 @@ namespace LocalBackend.Event
         private async void MQTT_OnPrintStart(object? sender, MQTTPrinterEvent e)
         {
             MQTT mqtt = (MQTT)sender;
-            PrintJobLog printerPrintJob = new() { TimeStart = DateTime.Now, PrinterId = e.PrinterId };
+            PrintJobLog printJobLog = new() { TimeStart = DateTime.Now, PrinterId = e.PrinterId };
 
-            using DataContext l = new();
-            Printer? printer = l.Printers.Include(x => x.FilamentScale).Where(x=>x.PrinterId == e.PrinterId).FirstOrDefault();
+            using DataContext context = new();
+            Printer? printer = context.Printers.Include(x => x.FilamentScale).Where(x=>x.PrinterId == e.PrinterId).FirstOrDefault();
             if (printer == null) return;
-            PrintJobLog? lastprint = l.PrintJobLogs.OrderBy(x => x.Created).Where(x => x.PrinterId == e.PrinterId).LastOrDefault();
+            PrintJobLog? lastprint = context.PrintJobLogs.OrderBy(x => x.Created).Where(x => x.PrinterId == e.PrinterId).LastOrDefault();
             //wird nur in einer gewissen zeit erneut gestartet wird ein alter log wieder verwendet
             if (lastprint != null && !(lastprint.Created < DateTime.Now.AddMinutes(-3)))
             {
                 lastprint.TimeEnd = null;
                 lastprint.IsFinished = 0;
-                await l.SaveChangesAsync();
+                await context.SaveChangesAsync();
                 return;
             }
 
@@ -43,11 +43,11 @@ namespace LocalBackend.Event
                     if (scaleState != null)
                     {
                         //start weight
-                        printerPrintJob.FilamentStart = scaleState.Last().Value;
+                        printJobLog.FilamentStart = scaleState.Last().Value;
                     }
 
                     //spool id
-                    printerPrintJob.FilamentSpoolId = printer.FilamentScale.FilamentSpoolId;
+                    printJobLog.FilamentSpoolId = printer.FilamentScale.FilamentSpoolId;
                 }
             }
             catch (Exception ex)
@@ -60,7 +60,7 @@ namespace LocalBackend.Event
                 if (printer.PowerId != null)
                 {
                     //start Power
-                    printerPrintJob.PowerStart = (decimal)DataCenter.Power[(int)printer.PowerId].State.StatusSNS.ENERGY.Total;
+                    printJobLog.PowerStart = (decimal)DataCenter.Power[(int)printer.PowerId].State.StatusSNS.ENERGY.Total;
                 }
             }
             catch (Exception ex)
@@ -70,18 +70,18 @@ namespace LocalBackend.Event
             }
 
 
-            l.Add(printerPrintJob);
-            await l.SaveChangesAsync();
+            context.Add(printJobLog);
+            await context.SaveChangesAsync();
 
-            mqtt.SendPrintJobLog(printerPrintJob);
+            mqtt.SendPrintJobLog(printJobLog);
         }
         private async void MQTT_OnPrintFinised(object? sender, MQTTPrinterEvent e)
         {
             MQTT mqtt = (MQTT)sender;
 
             int filamentEnd = 0;
-            using DataContext l = new();
-            var printer = l.Printers.Include(x => x.FilamentScale).ThenInclude(x => x.FilamentSpool).ThenInclude(x=>x.FilamentType).AsNoTracking().Where(x => x.PrinterId == e.PrinterId).FirstOrDefault();
+            using DataContext context = new();
+            var printer = context.Printers.Include(x => x.FilamentScale).ThenInclude(x => x.FilamentSpool).ThenInclude(x=>x.FilamentType).AsNoTracking().Where(x => x.PrinterId == e.PrinterId).FirstOrDefault();
 
             if (printer?.FilamentScale != null) {
                 Queue<ScaleDataPuffer>? scaleState = MQTT.ScalePuffer.Where(x => x.Key == printer.FilamentScale.Description).FirstOrDefault().Value;               
@@ -93,12 +93,12 @@ namespace LocalBackend.Event
             }
 
 
-            PrintJobLog? printerPrintJob = l.PrintJobLogs.OrderBy(x => x.Created).Where(x => x.PrinterId == e.PrinterId).LastOrDefault();
-            if (printerPrintJob != null)
+            PrintJobLog? printJobLog = context.PrintJobLogs.OrderBy(x => x.Created).Where(x => x.PrinterId == e.PrinterId).LastOrDefault();
+            if (printJobLog != null)
             {
-                printerPrintJob.TimeEnd = DateTime.Now;
-                printerPrintJob.FilamentEnd = filamentEnd;
-                printerPrintJob.IsFinished = 1;
+                printJobLog.TimeEnd = DateTime.Now;
+                printJobLog.FilamentEnd = filamentEnd;
+                printJobLog.IsFinished = 1;
 
                 //Calc
                 try
@@ -111,10 +111,10 @@ namespace LocalBackend.Event
                             {
                                 if (printer?.FilamentScale.FilamentSpool.FilamentType.Cost != null)
                                 {
-                                    var speicher = printer.FilamentScale.FilamentSpool.FilamentType.Cost;
+                                    var filamentCost = printer.FilamentScale.FilamentSpool.FilamentType.Cost;
 
-                                    var filament = (int)printerPrintJob.FilamentStart - filamentEnd;
-                                    printerPrintJob.CostFilament = speicher * filament / (decimal?)printer?.FilamentScale?.FilamentSpool?.WeightNew;
+                                    var filament = (int)printJobLog.FilamentStart - filamentEnd;
+                                    printJobLog.CostFilament = filamentCost * filament / (decimal?)printer?.FilamentScale?.FilamentSpool?.WeightNew;
 
                                 }
 
@@ -132,19 +132,19 @@ namespace LocalBackend.Event
                 {
                     if (printer.PowerId != null)
                     {
-                        printerPrintJob.PowerEnd = (decimal)DataCenter.Power[(int)printer.PowerId].State.StatusSNS.ENERGY.Total;
+                        printJobLog.PowerEnd = (decimal)DataCenter.Power[(int)printer.PowerId].State.StatusSNS.ENERGY.Total;
 
-                        string? cost = l.Settings.Where(x => x.Type == EnumSettings.CostHour).FirstOrDefault().Value;
+                        string? cost = context.Settings.Where(x => x.Type == EnumSettings.CostHour).FirstOrDefault().Value;
 
-                        decimal parsedResult = new(35, 0, 0, false, 2);
+                        decimal parsedResult = 0.35m;
                         if (!decimal.TryParse(cost, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out parsedResult))
                         {
-                            parsedResult = new(35, 0, 0, false, 2);
+                            parsedResult = 0.35m;
                         }
 
-                        decimal? totalpower = printerPrintJob.PowerEnd - printerPrintJob.PowerStart;
+                        decimal? totalpower = printJobLog.PowerEnd - printJobLog.PowerStart;
 
-                        printerPrintJob.CostPower = totalpower.Value * parsedResult;
+                        printJobLog.CostPower = totalpower.Value * parsedResult;
                     }
                 }
                 catch (Exception ex)
@@ -153,10 +153,10 @@ namespace LocalBackend.Event
                     Log.Warning(ex, "calc total cost error");
                 }
 
-                await l.SaveChangesAsync();
+                await context.SaveChangesAsync();
 
 
-                mqtt.SendPrintJobLog(printerPrintJob);
+                mqtt.SendPrintJobLog(printJobLog);
             }
 
 

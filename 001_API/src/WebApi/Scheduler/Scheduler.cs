@@ -65,13 +65,13 @@ public class Scheduler : LocalBackend.Scheduler.IScheduler
     {
         using (DataContext dataContext = new DataContext())
         {
-            var PrintJob = dataContext.PrintJobs.Where(x=> x.PrintJobId == printer.CurrentPrintJobId).FirstOrDefault();
-            if (PrintJob != null)
+            var printJob = dataContext.PrintJobs.Where(x=> x.PrintJobId == printer.CurrentPrintJobId).FirstOrDefault();
+            if (printJob != null)
             {
-                PrintJob.CountFinished++;
-                if (PrintJob.CountFinished >= PrintJob.CountTotal)
+                printJob.CountFinished++;
+                if (printJob.CountFinished >= printJob.CountTotal)
                 {
-                    PrintJob.IsFinished = IsFinished.Finished;
+                    printJob.IsFinished = IsFinished.Finished;
                 }
 
                 await dataContext.SaveChangesAsync();

@@ -13,14 +13,12 @@ public class TasmotaCommands
 
     public async Task<bool> SwitchOn()
     {
-        var result = await SendSwitchAsync("On");
-        return result;
+        return await SendSwitchAsync("On");
     }
 
     public async Task<bool> SwitchOff()
     {
-        var result = await SendSwitchAsync("Off");
-        return result;
+        return await SendSwitchAsync("Off");
     }
 
     private async Task<bool> SendSwitchAsync(string state)
@@ -29,7 +27,7 @@ public class TasmotaCommands
         var request = new RestRequest($"cm?cmnd=Power%20{state}", Method.Get);
         try
         {
-            var response = await client.GetAsync(request);
+            await client.GetAsync(request);
             return true;
         }
         catch (Exception)

@@ -50,8 +50,7 @@ public class Startup
                 string[] sp = arg.TopicFilter.Topic.Split("/");
 
                 using DataContext dataContext = new DataContext();
-                var TypeContext = dataContext.FilamentScales;
-                var scale = TypeContext.AsNoTracking().Where(x => x.Description == sp[1]).Include(x => x.FilamentSpool).ThenInclude(x => x.FilamentType).FirstOrDefault();
+                var scale = dataContext.FilamentScales.AsNoTracking().Where(x => x.Description == sp[1]).Include(x => x.FilamentSpool).ThenInclude(x => x.FilamentType).FirstOrDefault();
                 if (scale != null)
                 {
                     var weightoffset = scale?.FilamentSpool?.WeightOffset;
