@@ -34,10 +34,10 @@ public static class SpoolBookingFunc
 
         var fsps = await context.FilamentStorePositions.Where(x => x.FilamentSpools.Contains(spool)).ToListAsync();
         int lastSpoolPosition = -1;
-        var fspTest = fsps.FirstOrDefault();
-        if (fspTest != null)
+        var firstPosition = fsps.FirstOrDefault();
+        if (firstPosition != null)
         {
-            lastSpoolPosition = fspTest.FilamentStorePositionId;
+            lastSpoolPosition = firstPosition.FilamentStorePositionId;
         }
 
         foreach (var fsp in fsps)
@@ -45,11 +45,11 @@ public static class SpoolBookingFunc
             fsp.FilamentSpools.Remove(spool);
         }
 
-        var calibration = await context.FilamentScales.Where(x => x.FilamentSpoolId == filamentBooking.FilamentSpool.FilamentSpoolId).FirstOrDefaultAsync();
-        if (calibration != null)
+        var currentScale = await context.FilamentScales.Where(x => x.FilamentSpoolId == filamentBooking.FilamentSpool.FilamentSpoolId).FirstOrDefaultAsync();
+        if (currentScale != null)
         {
-            calibration.FilamentSpool.Weight = filamentBooking.FilamentSpool.Weight;
-            calibration.FilamentSpool = null;
+            currentScale.FilamentSpool.Weight = filamentBooking.FilamentSpool.Weight;
+            currentScale.FilamentSpool = null;
         }
 
         var ps = await context.Printers.Where(x => x.FilamentSpoolId == filamentBooking.FilamentSpool.FilamentSpoolId).ToListAsync();

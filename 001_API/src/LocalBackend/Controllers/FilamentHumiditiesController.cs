@@ -5,7 +5,6 @@ using Entity;
 using Microsoft.EntityFrameworkCore;
 using Model;
 using System;
-using static LocalBackend.Controllers.FilamentHumiditiesController;
 
 namespace LocalBackend.Controllers
 {

@@ -19,7 +19,7 @@ public class Scheduler : LocalBackend.Scheduler.IScheduler
         MQTT.MqttClient.ApplicationMessageReceivedAsync += MqttClient_ApplicationMessageReceivedAsync;
     }
 
-    private async Task<Task> MqttClient_ApplicationMessageReceivedAsync(MqttApplicationMessageReceivedEventArgs e)
+    private async Task MqttClient_ApplicationMessageReceivedAsync(MqttApplicationMessageReceivedEventArgs e)
     {
         if (e.ApplicationMessage.Topic == "server/printer/event")
         {
@@ -29,7 +29,7 @@ public class Scheduler : LocalBackend.Scheduler.IScheduler
             using (DataContext dataContext = new DataContext())
             {
                 var printer = dataContext.Printers.FirstOrDefault(x => x.PrinterId == printerEvent.PrinterId);
-                if (printer == null) return Task.CompletedTask;
+                if (printer == null) return;
                 printer.PrinterState = printerEvent.PrinterState;
                 dataContext.SaveChanges();
 
@@ -37,7 +37,7 @@ public class Scheduler : LocalBackend.Scheduler.IScheduler
                 {
                     var printJob = dataContext.PrintJobs.Include(x =>
                         x.JobFilePrintJobs.Where(x => x.JobFile.PrinterGroupId == printer.PrinterGroupId)).ThenInclude(x => x.JobFile).ThenInclude(x => x.FileGroup).Include(x => x.PrinterPrintJobs).Where(x => x.PrintJobId == printer.CurrentPrintJobId).FirstOrDefault();
-                    if (printJob == null || printJob.JobFilePrintJobs.Count == 0) return Task.CompletedTask;
+                    if (printJob == null || printJob.JobFilePrintJobs.Count == 0) return;
                     printJob.CountStarted++;
                     await dataContext.SaveChangesAsync();
 
@@ -57,8 +57,6 @@ public class Scheduler : LocalBackend.Scheduler.IScheduler
                 }
             }
         }
-
-        return Task.CompletedTask;
     }
 
     private async Task<bool> Finished(Printer printer)
